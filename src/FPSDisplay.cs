@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members; attaching it has no effect.
+/// </summary>
+public class FPSDisplay : MonoBehaviour
+{
+}
