@@ -290,6 +290,10 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 
 	void ShowNewsfeed(GameEngineNewsfeedFeed feed)
 	{
+		gameEngineNewsFeedMenu = ((GameObject)Instantiate(gameEngineNewsFeedMenuPrefab)).GetComponent<GameEngineNewsfeedMenu>();
+		gameEngineNewsFeedMenu.feed = feed;
+		gameEngineNewsFeedMenu.menuManager = GameEngineMenuManager.globalMenuManager();
+		isShowing = true;
 	}
 
 	public void OnAdStatusChanged()

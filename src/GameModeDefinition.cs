@@ -5,7 +5,7 @@ using UnityEngine;
 /// Asset describing one selectable game mode; the chosen asset is stored on PlayerProfile when its
 /// menu button is clicked.
 /// </summary>
-public class GameModeDefinition : ScriptableObject
+public class GameModeDefinition : GameEngineGameModeDefinition
 {
 	public GameMode gameMode;
 	public string gameSettingsStorageKeyPrefix;

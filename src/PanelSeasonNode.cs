@@ -40,7 +40,7 @@ public class PanelSeasonNode : MonoBehaviour {
 			int  seasonCompletedGold = 0;
 			int  seasonCompletedSilver = 0;
 			int  seasonCompletedBronze = 0;
-			GameEngineSingleton<SeasonManager>.Instance.getTrophiesCount(seasonDefinition_, out seasonCompletedGold, out seasonCompletedSilver, out seasonCompletedBronze);
+			GameEngineSingleton<SeasonManager>.Instance.getTrophiesCount(seasonDefinition_, ref seasonCompletedGold, ref seasonCompletedSilver, ref seasonCompletedBronze);
 
 			// Unearned trophies are white with alpha 60/255 ≈ 0.235. Earned ones are switched to
 			// full white below.

@@ -57,9 +57,9 @@ public class PanelTeamNode : MonoBehaviour {
 			SeasonManager.Trophy trophy3 = SeasonManager.Trophy.None;
 
 			if (season != null) {
-				GameEngineSingleton<SeasonManager>.Instance.getTrophies(season, teamDefinition_, out trophy1, out trophy2, out trophy3);			
+				GameEngineSingleton<SeasonManager>.Instance.getTrophies(season, teamDefinition_, ref trophy1, ref trophy2, ref trophy3);			
 			} else {
-				GameEngineSingleton<SeasonManager>.Instance.getTrophies(gameMode, teamDefinition_, out trophy1, out trophy2, out trophy3);
+				GameEngineSingleton<SeasonManager>.Instance.getTrophies(gameMode, teamDefinition_, ref trophy1, ref trophy2, ref trophy3);
 			}
 
 			// Indexed by (int)Trophy, so Bronze, Silver and Gold must have the values 1, 2 and 3.

@@ -90,4 +90,14 @@ public class TeamDefinition : ScriptableObject
 		// Adds one to the same per-nameShort counter that the unlock checks read.
 		GameEngineSingleton<GameEngineStorage>.Instance.plist.addInt("WatchedVideos_" + nameShort, 1);
 	}
+
+	public void CalcAlternativeColor1(ref Color pants, ref Color shirt, ref Color socks)
+	{
+		pants = colShirt1; shirt = colPants1; socks = colSocks1;
+	}
+
+	public void CalcAlternativeColor2(ref Color pants, ref Color shirt, ref Color socks)
+	{
+		pants = colShirt2; shirt = colPants2; socks = colSocks2;
+	}
 }

@@ -1,0 +1,6 @@
+/// <summary>
+/// The menu that lists the studio's other games.
+/// </summary>
+public class GameEngineMoreGamesMenu : GameEngineMenu
+{
+}

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class EngineBootTests : IDisposable
+{
+	readonly string dataPath = Path.Combine(Path.GetTempPath(), "engine-boot-" + Guid.NewGuid().ToString("N"));
+
+	public EngineBootTests()
+	{
+		Directory.CreateDirectory(dataPath);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
+		StandIn.Reset();
+	}
+
+	public void Dispose()
+	{
+		StandIn.Reset();
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+		Directory.Delete(dataPath, true);
+	}
+
+	[Fact]
+	public void EngineBootsCountsStartsAndKeepsItsDataEncrypted()
+	{
+		GameEngineSingleton<GameEngine>.Initialize();
+
+		Assert.NotNull(GameEngine.buildConfiguration);
+		Assert.Equal(1, GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("StartCount", 0));
+
+		StandIn.Reset();
+		GameEngineSingleton<GameEngine>.Initialize();
+
+		Assert.Equal(2, GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("StartCount", 0));
+		string saved = File.ReadAllText(Path.Combine(dataPath, "gameData.plist"));
+		Assert.DoesNotContain("StartCount", saved);
+		Assert.DoesNotContain("<plist", saved);
+	}
+}
