@@ -5,24 +5,8 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class EngineBootTests : IDisposable
+public class EngineBootTests : TestWorld
 {
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "engine-boot-" + Guid.NewGuid().ToString("N"));
-
-	public EngineBootTests()
-	{
-		Directory.CreateDirectory(dataPath);
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
-		StandIn.Reset();
-	}
-
-	public void Dispose()
-	{
-		StandIn.Reset();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		Directory.Delete(dataPath, true);
-	}
-
 	[Fact]
 	public void EngineBootsCountsStartsAndKeepsItsDataEncrypted()
 	{

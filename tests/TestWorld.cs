@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using Prime31;
+using Rewired;
+using UnityEngine;
+
+/// <summary>
+/// Each test starts in an empty engine world with its own data folder, fresh plug-in state and
+/// its log captured.
+/// </summary>
+public abstract class TestWorld : IDisposable
+{
+	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "soccer-test-" + Guid.NewGuid().ToString("N"));
+	readonly StringWriter log = new StringWriter();
+	readonly TextWriter standardOutput = Console.Out;
+
+	protected TestWorld()
+	{
+		Directory.CreateDirectory(dataPath);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
+		Console.SetOut(log);
+		StandIn.Reset();
+		GoogleIAB.ResetForTest();
+		ReInput.controllers.joystickCount = 0;
+	}
+
+	/// <summary>What the game logged since the test began.</summary>
+	protected string Log { get { return log.ToString(); } }
+
+	/// <summary>Runs frames of 1/60 s.</summary>
+	protected static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+			StandIn.Tick(1f / 60f);
+	}
+
+	public virtual void Dispose()
+	{
+		StandIn.Reset();
+		if (Everyplay.IsRecording())
+			Everyplay.StopRecording();
+		Console.SetOut(standardOutput);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+		Directory.Delete(dataPath, true);
+	}
+}
