@@ -138,9 +138,9 @@ public class MenuPause : Menu {
 			buttonShowControls.gameObject.SetActive(false);
 
 		if (GameEngineSingleton<GameEngineStorage>.Instance.plist.getBool("ShowControls",GameEngineSingleton<GameEngineInput>.Instance.hasTouch))
-			buttonShowControls.GetComponentInChildren<Text>().text="HIDE CONTROLS";
+			buttonShowControls.GetComponentInChildren<Text>(true).text="HIDE CONTROLS";
 		else
-			buttonShowControls.GetComponentInChildren<Text>().text="SHOW CONTROLS";
+			buttonShowControls.GetComponentInChildren<Text>(true).text="SHOW CONTROLS";
 
 		game.joypad.UpdateControls();
 	}

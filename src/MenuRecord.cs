@@ -61,8 +61,6 @@ public class MenuRecord : Menu
 		s1 = ((int)t1 % 3600) / 60;
 		labelTimeEnd.text = string.Format("{0}:{1:00}", m1, s1);
 		
-		// The argument is ignored; seeking uses the slider value, which sits at 0 only if it was
-		// reset there.
 		PlaybackSeek(0);
 		
 		// controls
@@ -132,8 +130,7 @@ public class MenuRecord : Menu
 	{
 		playbackTime = 0;
 		recorder.PlaybackStopAllAudioClips();
-		// The seek uses the slider value, not the argument.
-		recorder.PlaybackSeek((int) sliderPosition.value);
+		recorder.PlaybackSeek((int) value);
 		UpdatePlaybackTime();
 	}
 	

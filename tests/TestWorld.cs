@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
 using Prime31;
 using Rewired;
 using UnityEngine;
@@ -13,6 +15,13 @@ public abstract class TestWorld : IDisposable
 	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "soccer-test-" + Guid.NewGuid().ToString("N"));
 	readonly StringWriter log = new StringWriter();
 	readonly TextWriter standardOutput = Console.Out;
+
+	static TestWorld()
+	{
+		// Nothing reaches the network: the app config's https address at start-up goes to a
+		// closed local port and fails as it does offline. Tests download from file:// URLs.
+		HttpClient.DefaultProxy = new WebProxy("http://localhost:9");
+	}
 
 	protected TestWorld()
 	{

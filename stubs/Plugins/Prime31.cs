@@ -72,6 +72,20 @@ namespace Prime31
 		internal static void RaisePurchaseFailed(string error, int response) { if (purchaseFailedEvent != null) purchaseFailedEvent(error, response); }
 		internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase) { if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(purchase); }
 		internal static void RaiseConsumePurchaseFailed(string error) { if (consumePurchaseFailedEvent != null) consumePurchaseFailedEvent(error); }
+
+		// Each test is a fresh app run: handlers of an earlier run's objects go.
+		internal static void ClearEventsForTest()
+		{
+			billingSupportedEvent = null;
+			billingNotSupportedEvent = null;
+			queryInventorySucceededEvent = null;
+			queryInventoryFailedEvent = null;
+			purchaseCompleteAwaitingVerificationEvent = null;
+			purchaseSucceededEvent = null;
+			purchaseFailedEvent = null;
+			consumePurchaseSucceededEvent = null;
+			consumePurchaseFailedEvent = null;
+		}
 	}
 
 	public static class GoogleIAB
@@ -147,9 +161,11 @@ namespace Prime31
 			nextPurchaseSucceeds = true;
 		}
 
-		// Test-facing: forget the sku details, the owned purchases and a pending paid purchase.
+		// Test-facing: forget the sku details, the owned purchases and a pending paid purchase, and the
+		// billing events' handlers.
 		public static void ResetForTest()
 		{
+			GoogleIABManager.ClearEventsForTest();
 			skuDetails.Clear();
 			ownedPurchases.Clear();
 			nextPurchaseSucceeds = false;

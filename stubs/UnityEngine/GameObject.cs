@@ -169,16 +169,19 @@ namespace UnityEngine
 		}
 
 		// The first component of type T on this object or its active descendants, depth first.
-		public T GetComponentInChildren<T>()
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+		// As above; with includeInactive, inactive objects are searched too.
+		public T GetComponentInChildren<T>(bool includeInactive)
 		{
-			if (!activeInHierarchy)
+			if (!includeInactive && !activeInHierarchy)
 				return default(T);
 			T found = GetComponent<T>();
 			foreach (Transform child in m_Transform.m_Children)
 			{
 				if (found != null)
 					break;
-				found = child.m_GameObject.GetComponentInChildren<T>();
+				found = child.m_GameObject.GetComponentInChildren<T>(includeInactive);
 			}
 			return found;
 		}
