@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Prime31;
@@ -13,15 +12,6 @@ using Xunit;
 public class StorageConfigNewsfeedTests : TestWorld
 {
 	int menuLoads;
-
-	public StorageConfigNewsfeedTests()
-	{
-		// A fresh start has no listeners on the game's static events: drop those of earlier tests' objects.
-		foreach (Type type in typeof(GameEngine).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly)
-					field.SetValue(null, null);
-	}
 
 	static GameEngineAppConfig Config { get { return GameEngineSingleton<GameEngineAppConfig>.Instance; } }
 	static GameEngineStorage Storage { get { return GameEngineSingleton<GameEngineStorage>.Instance; } }

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using Prime31;
 using Rewired;
 using UnityEngine;
@@ -30,6 +32,11 @@ public abstract class TestWorld : IDisposable
 		Console.SetOut(log);
 		StandIn.Reset();
 		GoogleIAB.ResetForTest();
+		// A fresh start has no listeners on the game's static events: drop those of earlier tests' objects.
+		foreach (Type type in typeof(GameEngine).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly)
+					field.SetValue(null, null);
 		ReInput.controllers.joystickCount = 0;
 	}
 
