@@ -62,6 +62,7 @@ public class MatchSceneTests : TestWorld
 	// The "Game" scene; Team2 is a women's team, figure 0 a player, figure 1 its goalkeeper.
 	void BuildScene(int kit1 = 0, int kit2 = 1)
 	{
+		Time.fixedDeltaTime = 1f / 60f; // the project's fixed step: a frame of the 60 fps game
 		profile = GameEngineSingleton<PlayerProfile>.Instance;
 		profile.selectedGameModeDefinition = profile.gameModeDefinitions[1];
 		profile.selectedTeam1 = profile.teamDefinitions[0];
@@ -495,12 +496,12 @@ public class MatchSceneTests : TestWorld
 	{
 		BuildScene();
 		PlayMatch(800);
-		float live = ball.x, oldest = live - Defs.recordFrames * Time.fixedDeltaTime;
+		float live = ball.x, oldest = live - Defs.recordTimeInSeconds;
 		Click(hud.buttonRecord);
 		Assert.True(menuRecord.IsOpen && Game.playbackModeActive);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.InRange(ball.x, oldest - 0.03f, oldest + 0.03f);
-		Assert.Equal("0:01", menuRecord.labelTimeStart.text);
+		Assert.Equal("0:03", menuRecord.labelTimeStart.text);
 		Assert.Equal("0:13", menuRecord.labelTimeEnd.text);
 		Assert.False(hud.buttonPause.gameObject.activeSelf || hud.buttonRecord.gameObject.activeSelf || joypad.showControls);
 		Assert.False(AnimatorOf(game.sticks[0]).enabled);
@@ -525,15 +526,15 @@ public class MatchSceneTests : TestWorld
 		Assert.Equal(10, recorder.PlaybackPosition());
 		Assert.Equal(10f, menuRecord.sliderPosition.value);
 		StandIn.Tick(0.1f);
-		Assert.Equal(15, recorder.PlaybackPosition());
+		Assert.Equal(16, recorder.PlaybackPosition());
 		Click(menuRecord.buttonPlayPause);
 		Frames(5);
 		Click(menuRecord.buttonNext);
 		Click(menuRecord.buttonPrev);
 		Click(menuRecord.buttonPrev);
-		Assert.Equal(14, recorder.PlaybackPosition());
+		Assert.Equal(15, recorder.PlaybackPosition());
 		menuRecord.sliderPosition.value = 300;
-		Assert.Equal("0:07", hud.time.text);
+		Assert.Equal("0:08", hud.time.text);
 		Assert.Equal(recorder.objects[0].position[300], ball.transform.position);
 		Click(menuRecord.buttonRewind);
 		Assert.Equal(0, recorder.PlaybackPosition());

@@ -22,10 +22,9 @@ public class MenuTests : TestWorld
 	PlayerProfile profile { get { return GameEngineSingleton<PlayerProfile>.Instance; } }
 	GameEngineAudio audio { get { return GameEngineSingleton<GameEngineAudio>.Instance; } }
 
-	/// <summary>The quality level and the controllers' axes outlive StandIn.Reset.</summary>
+	/// <summary>The controllers' axes outlive StandIn.Reset.</summary>
 	public override void Dispose()
 	{
-		QualitySettings.SetQualityLevel(1);
 		ReInput.players.GetPlayer(0).SetAxis("Move Horizontal", 0f);
 		ReInput.players.GetPlayer(1).SetAxis("Move Horizontal", 0f);
 		base.Dispose();

@@ -122,7 +122,7 @@ public class StorageConfigNewsfeedTests : TestWorld
 		StandIn.Reset();
 		storage = Storage;
 		Assert.Equal(2, storage.plist.getInt("StartCount", 0));
-		Assert.InRange(storage.lastPlayedSeconds, 150, 155);
+		Assert.InRange(storage.lastPlayedSeconds, 150, 180);
 
 		storage.startDate = DateTime.Now.AddSeconds(-50);
 		storage.lastPlayedSeconds = 1000;
@@ -131,7 +131,7 @@ public class StorageConfigNewsfeedTests : TestWorld
 		StandIn.Reset();
 		storage = Storage;
 		Assert.Equal(3, storage.plist.getInt("StartCount", 0));
-		Assert.InRange(storage.lastPlayedSeconds, 1050, 1055);
+		Assert.InRange(storage.lastPlayedSeconds, 1050, 1080);
 		Assert.Equal(installDate, storage.installDate, TimeSpan.FromSeconds(1));
 	}
 

@@ -38,6 +38,8 @@ public abstract class TestWorld : IDisposable
 				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly)
 					field.SetValue(null, null);
 		ReInput.controllers.joystickCount = 0;
+		EtceteraAndroid.resetAskForReview();
+		QualitySettings.SetQualityLevel(1);
 	}
 
 	/// <summary>What the game logged since the test began.</summary>

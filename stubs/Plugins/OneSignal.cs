@@ -13,12 +13,10 @@ public static class OneSignal
 	public class UnityBuilder
 	{
 		public string appID;
-		public string googleProjectNumber;
-		public NotificationOpened notificationOpenedDelegate;
 
+		/// <summary>No notification ever arrives, so the handler is never called.</summary>
 		public UnityBuilder HandleNotificationOpened(NotificationOpened inNotificationOpenedDelegate)
 		{
-			notificationOpenedDelegate = inNotificationOpenedDelegate;
 			return this;
 		}
 
@@ -32,7 +30,6 @@ public static class OneSignal
 	{
 		UnityBuilder builder = new UnityBuilder();
 		builder.appID = appID;
-		builder.googleProjectNumber = googleProjectNumber;
 		return builder;
 	}
 }

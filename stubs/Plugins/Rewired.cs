@@ -7,17 +7,10 @@ namespace Rewired
 {
 	public class Player
 	{
-		public readonly int id;
-
 		private readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		private readonly Dictionary<string, bool> buttons = new Dictionary<string, bool>();
 		// The frame in which each button's last press or release is seen.
 		private readonly Dictionary<string, int> changedFrames = new Dictionary<string, int>();
-
-		public Player(int id)
-		{
-			this.id = id;
-		}
 
 		public float GetAxis(string actionName)
 		{
@@ -60,12 +53,7 @@ namespace Rewired
 		internal PlayerHelper()
 		{
 			for (int i = 0; i < 4; i++)
-				players.Add(new Player(i));
-		}
-
-		public int playerCount
-		{
-			get { return players.Count; }
+				players.Add(new Player());
 		}
 
 		public Player GetPlayer(int playerId)

@@ -13,7 +13,6 @@ namespace UnityEngine
 	{
 		public float alpha = 1f;
 		public bool interactable = true;
-		public bool blocksRaycasts = true;
 		/// <summary>When set, groups above this one are not consulted.</summary>
 		public bool ignoreParentGroups;
 	}

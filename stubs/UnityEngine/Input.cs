@@ -13,11 +13,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	/// <summary>
@@ -32,8 +29,6 @@ namespace UnityEngine
 		static readonly int[] buttonChangedFrame = { -1, -1, -1 };
 
 		public static Touch[] touches { get { return (Touch[])currentTouches.Clone(); } }
-		public static int touchCount { get { return currentTouches.Length; } }
-		public static Touch GetTouch(int index) { return currentTouches[index]; }
 		/// <summary>True (the stand-in plays a touch-screen device) until set.</summary>
 		public static bool touchSupported { get; private set; } = true;
 		public static Vector3 mousePosition { get; private set; }

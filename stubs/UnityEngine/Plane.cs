@@ -20,7 +20,5 @@ namespace UnityEngine
 		}
 
 		public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(normal, point) + distance; }
-
-		public bool GetSide(Vector3 point) { return GetDistanceToPoint(point) > 0f; }
 	}
 }

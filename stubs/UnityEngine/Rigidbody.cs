@@ -20,7 +20,6 @@ namespace UnityEngine
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public bool isKinematic;
-		public bool useGravity = true;
 		public float mass = 1f;
 
 		/// <summary>The body's position: its transform's world position.</summary>

@@ -42,13 +42,6 @@ namespace UnityEngine
 
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 
-		public Color GetPixel(int x, int y)
-		{
-			x = System.Math.Clamp(x, 0, textureWidth - 1);
-			y = System.Math.Clamp(y, 0, textureHeight - 1);
-			return pixels[y * textureWidth + x];
-		}
-
 		public void SetPixels(Color[] colors)
 		{
 			if (colors.Length != pixels.Length)
@@ -56,14 +49,6 @@ namespace UnityEngine
 				throw new System.ArgumentException("SetPixels: the array holds " + colors.Length + " colours, the texture " + pixels.Length + " pixels.");
 			}
 			System.Array.Copy(colors, pixels, pixels.Length);
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x >= 0 && y >= 0 && x < textureWidth && y < textureHeight)
-			{
-				pixels[y * textureWidth + x] = color;
-			}
 		}
 
 		/// <summary>Changes the size; as in Unity the old contents are not kept.</summary>

@@ -77,10 +77,6 @@ namespace UnityEngine.Events
 	{
 		[SerializeField] List<PersistentCall> persistentCalls = new List<PersistentCall>();
 
-		public int GetPersistentEventCount() { return persistentCalls.Count; }
-		public Object GetPersistentTarget(int index) { return persistentCalls[index].target; }
-		public string GetPersistentMethodName(int index) { return persistentCalls[index].methodName; }
-
 		public void SetPersistentListenerState(int index, UnityEventCallState state)
 		{
 			persistentCalls[index].callState = state;
@@ -126,7 +122,6 @@ namespace UnityEngine.Events
 		UnityAction listeners;
 
 		public void AddListener(UnityAction call) { listeners += call; }
-		public void RemoveListener(UnityAction call) { listeners -= call; }
 		public override void RemoveAllListeners() { listeners = null; }
 
 		/// <summary>Stand-in host API: a persistent listener given as a delegate.</summary>
@@ -149,7 +144,6 @@ namespace UnityEngine.Events
 		UnityAction<T0> listeners;
 
 		public void AddListener(UnityAction<T0> call) { listeners += call; }
-		public void RemoveListener(UnityAction<T0> call) { listeners -= call; }
 		public override void RemoveAllListeners() { listeners = null; }
 
 		/// <summary>Stand-in host API: a persistent listener given as a delegate.</summary>

@@ -25,12 +25,6 @@ namespace UnityEngine.UI
 		public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
 		public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
 
-		public Vector2 normalizedPosition
-		{
-			get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
-			set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
-		}
-
 		Transform view { get { return viewport != null ? (Transform)viewport : transform; } }
 
 		Rect viewRect

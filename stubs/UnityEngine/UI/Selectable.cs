@@ -72,8 +72,9 @@ namespace UnityEngine.UI
 	}
 
 	/// <summary>
-	/// value stays within minValue..maxValue (rounded when wholeNumbers); a change of value, also
-	/// one caused by a new minValue or maxValue, invokes onValueChanged with the new value.
+	/// value stays within minValue..maxValue (rounded when the serialized m_WholeNumbers is set); a
+	/// change of value, also one caused by a new minValue or maxValue, invokes onValueChanged with
+	/// the new value.
 	/// </summary>
 	public class Slider : Selectable
 	{
@@ -88,7 +89,6 @@ namespace UnityEngine.UI
 
 		public float minValue { get { return m_MinValue; } set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
 		public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value); } } }
 		public float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value); } }
 
 		void Set(float input)
@@ -107,19 +107,14 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>Setting text to another value invokes onValueChanged; onEndEdit is raised by
-	/// whoever ends the edit (the host or a test, standing in for the keyboard).</summary>
+	/// <summary>Setting text to another value invokes onValueChanged.</summary>
 	public class InputField : Selectable
 	{
 		[Serializable]
 		public class OnChangeEvent : UnityEvent<string> { }
 
-		[Serializable]
-		public class SubmitEvent : UnityEvent<string> { }
-
 		[SerializeField] string m_Text = "";
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public SubmitEvent onEndEdit = new SubmitEvent();
 
 		public string text
 		{
