@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -132,15 +133,7 @@ public class PlayerProfile : GameEngineSingleton<PlayerProfile>
 	/// </summary>
 	public int ComputeRankingRound(PartyPlayer p)
 	{
-		int rank = 1;
-		foreach (PartyPlayer other in partyPlayers)
-		{
-			if (other != p && other.isEnabled && IsBetter(other.goalsSelfRound, other.goalsOtherRound, p.goalsSelfRound, p.goalsOtherRound))
-			{
-				rank++;
-			}
-		}
-		return rank;
+		return ComputeRanking(p, x => x.goalsSelfRound, x => x.goalsOtherRound);
 	}
 
 	/// <summary>
@@ -148,10 +141,15 @@ public class PlayerProfile : GameEngineSingleton<PlayerProfile>
 	/// </summary>
 	public int ComputeRankingTotal(PartyPlayer p)
 	{
+		return ComputeRanking(p, x => x.goalsSelfTotal, x => x.goalsOtherTotal);
+	}
+
+	int ComputeRanking(PartyPlayer p, Func<PartyPlayer, int> goalsSelf, Func<PartyPlayer, int> goalsOther)
+	{
 		int rank = 1;
 		foreach (PartyPlayer other in partyPlayers)
 		{
-			if (other != p && other.isEnabled && IsBetter(other.goalsSelfTotal, other.goalsOtherTotal, p.goalsSelfTotal, p.goalsOtherTotal))
+			if (other != p && other.isEnabled && IsBetter(goalsSelf(other), goalsOther(other), goalsSelf(p), goalsOther(p)))
 			{
 				rank++;
 			}
