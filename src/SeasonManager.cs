@@ -465,6 +465,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
             if (opponent == null) // simu dummy team
             {
                 simuRound(season, team1, team2, Game.Team.NotSet, 0, 0);
+                return;
             }
         }
 

@@ -103,6 +103,20 @@ public class SeasonTests : TestWorld
 	}
 
 	[Fact]
+	public void LeagueEndingOnTheUsersRestRecordsTheFinishOnce()
+	{
+		UnityEngine.Random.InitState(1);
+		SeasonManager m = Manager();
+		SeasonDefinition league = Season("SeasonLeague");
+		TeamDefinition user = league.teams[8];     // rests in round 9, the last
+		Assert.Equal(8, Play(m, league, user, Game.Team.Team1).Count);
+		int gold = 0, silver = 0, bronze = 0;
+		m.getTrophiesCount(league, ref gold, ref silver, ref bronze);
+		Assert.Equal(1, gold);
+		Assert.Equal(new[] { Trophy.Gold, Trophy.None, Trophy.None }, Trophies(m, league, user));
+	}
+
+	[Fact]
 	public void LeagueTableGivesTheUserTiesAndShowsRankMovement()
 	{
 		UnityEngine.Random.InitState(2);
