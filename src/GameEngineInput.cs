@@ -36,19 +36,8 @@ public class GameEngineInput : GameEngineSingleton<GameEngineInput> {
 		return Input.GetMouseButtonUp(button);
 	}
 
-	/// <summary>
-	/// The action's axis for the player; for player -1 the strongest of all players.
-	/// </summary>
 	public float GetAxis(string action, int player) {
-		if(player != -1)
-			return ReInput.players.GetPlayer(player).GetAxis(action);
-		float value = 0f;
-		foreach(Player p in ReInput.players.GetPlayers()) {
-			float axis = p.GetAxis(action);
-			if(Mathf.Abs(axis) > Mathf.Abs(value))
-				value = axis;
-		}
-		return value;
+		return ReInput.players.GetPlayer(player).GetAxis(action);
 	}
 
 	/// <summary>
@@ -64,18 +53,8 @@ public class GameEngineInput : GameEngineSingleton<GameEngineInput> {
 		return false;
 	}
 
-	/// <summary>
-	/// Whether the action's button went down this frame for the player; for player -1 for any player.
-	/// </summary>
 	public bool GetButtonDown(string action, int player) {
-		if(player != -1)
-			return ReInput.players.GetPlayer(player).GetButtonDown(action);
-		bool down = false;
-		foreach(Player p in ReInput.players.GetPlayers()) {
-			if(p.GetButtonDown(action))
-				down = true;
-		}
-		return down;
+		return ReInput.players.GetPlayer(player).GetButtonDown(action);
 	}
 
 	public int ConnectedControllersCount() {

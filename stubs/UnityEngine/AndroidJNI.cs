@@ -31,17 +31,11 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { throw NoJavaVM.Error(); }
-
 		protected AndroidJavaObject() { throw NoJavaVM.Error(); }
 
 		public IntPtr GetRawObject() { throw NoJavaVM.Error(); }
-		public T Get<T>(string fieldName) { throw NoJavaVM.Error(); }
 		public T GetStatic<T>(string fieldName) { throw NoJavaVM.Error(); }
-		public void Call(string methodName, params object[] args) { throw NoJavaVM.Error(); }
 		public T Call<T>(string methodName, params object[] args) { throw NoJavaVM.Error(); }
-		public void CallStatic(string methodName, params object[] args) { throw NoJavaVM.Error(); }
-		public T CallStatic<T>(string methodName, params object[] args) { throw NoJavaVM.Error(); }
 		public void Dispose() { }
 	}
 

@@ -12,9 +12,5 @@ namespace UnityEngine
 			this.center = center;
 			this.extents = size * 0.5f;
 		}
-
-		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-		public Vector3 min { get { return center - extents; } }
-		public Vector3 max { get { return center + extents; } }
 	}
 }

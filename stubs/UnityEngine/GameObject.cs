@@ -16,11 +16,6 @@ namespace UnityEngine
 		internal bool m_DontDestroyOnLoad;
 
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type type in components)
-				AddComponent(type);
-		}
 
 		internal GameObject(string name, bool active)
 		{

@@ -94,7 +94,6 @@ namespace UnityEngine
 			s_Invocations.Add(new Invocation { owner = this, methodName = methodName, due = Time.time + time, repeatRate = repeatRate });
 		}
 		public void CancelInvoke() { s_Invocations.RemoveAll(i => ReferenceEquals(i.owner, this)); }
-		public void CancelInvoke(string methodName) { s_Invocations.RemoveAll(i => ReferenceEquals(i.owner, this) && i.methodName == methodName); }
 
 		// Runs the invocations that are due; a repeating one is due again repeatRate later.
 		internal static void RunInvocations()
@@ -120,7 +119,18 @@ namespace UnityEngine
 		}
 
 		// A coroutine runs at once up to its first yield; none starts on an inactive object.
-		public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (!m_GameObject.activeInHierarchy || m_Destroyed)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			Coroutine coroutine = new Coroutine(this, routine);
+			s_Coroutines.Add(coroutine);
+			coroutine.Step();
+			return coroutine;
+		}
 
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 
@@ -142,39 +152,9 @@ namespace UnityEngine
 				Debug.LogException(e.InnerException ?? e);
 				return null;
 			}
-			return StartCoroutine(routine, methodName);
+			return StartCoroutine(routine);
 		}
 
-		Coroutine StartCoroutine(IEnumerator routine, string methodName)
-		{
-			if (!m_GameObject.activeInHierarchy || m_Destroyed)
-			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
-				return null;
-			}
-			Coroutine coroutine = new Coroutine(this, routine, methodName);
-			s_Coroutines.Add(coroutine);
-			coroutine.Step();
-			return coroutine;
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && routine.m_Owner == this)
-				routine.Stop();
-		}
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine coroutine in s_Coroutines.ToArray())
-				if (coroutine.m_Owner == this && coroutine.m_Routine == routine)
-					coroutine.Stop();
-		}
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine coroutine in s_Coroutines.ToArray())
-				if (coroutine.m_Owner == this && coroutine.m_MethodName == methodName)
-					coroutine.Stop();
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine coroutine in s_Coroutines.ToArray())
@@ -213,19 +193,15 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour m_Owner;
-		internal readonly IEnumerator m_Routine;
-		internal readonly string m_MethodName;
 		readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		object m_Waiting;
 		int m_WaitFrame;
 		float m_WaitUntil;
 		internal bool m_Finished;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_Owner = owner;
-			m_Routine = routine;
-			m_MethodName = methodName;
 			m_Stack.Push(routine);
 		}
 

@@ -72,14 +72,12 @@ namespace UnityEngine
 	/// </summary>
 	public class Collision
 	{
-		public Collision(Collider collider, Vector3 relativeVelocity = default(Vector3))
+		public Collision(Collider collider)
 		{
 			this.collider = collider;
-			this.relativeVelocity = relativeVelocity;
 		}
 
 		public Collider collider { get; private set; }
-		public Vector3 relativeVelocity { get; private set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
 	}

@@ -8,14 +8,6 @@ using WriteComponents = StbImageWriteSharp.ColorComponents;
 
 namespace UnityEngine
 {
-	public enum TextureFormat
-	{
-		Alpha8 = 1,
-		RGB24 = 3,
-		RGBA32 = 4,
-		ARGB32 = 5
-	}
-
 	/// <summary>
 	/// Pixels are kept as Color values, row by row from the bottom row up, as Unity's GetPixels
 	/// returns them. A new texture is blank (transparent black). There is no GPU copy, so Apply
@@ -25,16 +17,11 @@ namespace UnityEngine
 	{
 		Color[] pixels;
 
-		public TextureFormat format { get; private set; }
-
 		/// <summary>The placeholder a loader makes for missing art: 4x4 and blank.</summary>
 		protected Texture2D() : this(4, 4) { }
 
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
-		public Texture2D(int width, int height, TextureFormat format, bool mipChain)
+		public Texture2D(int width, int height)
 		{
-			this.format = format;
 			textureWidth = width;
 			textureHeight = height;
 			pixels = new Color[width * height];
@@ -60,17 +47,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			this.format = format;
-			return Resize(width, height);
-		}
-
 		public void Apply() { }
-
-		public void Apply(bool updateMipmaps) { }
-
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		/// <summary>
 		/// Replaces the contents with the decoded PNG or JPG and takes its size. False, with the
@@ -91,7 +68,6 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			format = image.SourceComp == ReadComponents.RedGreenBlueAlpha || image.SourceComp == ReadComponents.GreyAlpha ? TextureFormat.RGBA32 : TextureFormat.RGB24;
 			textureWidth = image.Width;
 			textureHeight = image.Height;
 			pixels = new Color[textureWidth * textureHeight];

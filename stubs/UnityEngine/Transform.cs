@@ -1,12 +1,11 @@
 // Plain stand-in for part of the Unity engine: Transform and RectTransform (the hierarchy, local
 // and world position, rotation and scale; the rectangle of a UI element).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform m_Parent;
 		internal List<Transform> m_Children = new List<Transform>();
@@ -126,12 +125,6 @@ namespace UnityEngine
 			return new Vector3(Divide(v.x, m_LocalScale.x), Divide(v.y, m_LocalScale.y), Divide(v.z, m_LocalScale.z));
 		}
 
-		public IEnumerator GetEnumerator()
-		{
-			for (int i = 0; i < m_Children.Count; i++)
-				yield return m_Children[i];
-		}
-
 		internal virtual void CopyFrom(Transform other)
 		{
 			m_LocalPosition = other.m_LocalPosition;
@@ -140,66 +133,22 @@ namespace UnityEngine
 		}
 	}
 
-	// A UI element's rectangle: anchors in the parent's rectangle, pivot, anchored position and
-	// size delta, laid out as Unity documents them.
+	// A UI element's rectangle. Its anchors and pivot stay at the centre, Unity's default: the
+	// size is sizeDelta and anchoredPosition is measured from the parent's centre, its local origin.
 	public sealed class RectTransform : Transform
 	{
-		Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-		Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
-		Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 		Vector2 m_SizeDelta = new Vector2(100f, 100f);
 
 		RectTransform() { }
 
-		public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-		public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
-		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 
-		Rect parentRect
-		{
-			get
-			{
-				RectTransform p = m_Parent as RectTransform;
-				return p == null ? new Rect(0f, 0f, 0f, 0f) : p.rect;
-			}
-		}
-
-		public Rect rect
-		{
-			get
-			{
-				Rect pr = parentRect;
-				float width = m_SizeDelta.x + pr.width * (m_AnchorMax.x - m_AnchorMin.x);
-				float height = m_SizeDelta.y + pr.height * (m_AnchorMax.y - m_AnchorMin.y);
-				return new Rect(-m_Pivot.x * width, -m_Pivot.y * height, width, height);
-			}
-		}
-
-		// The anchor reference point in the parent's local space: anchoredPosition is measured
-		// from it.
-		Vector2 anchorReference
-		{
-			get
-			{
-				Rect pr = parentRect;
-				return new Vector2(pr.x + pr.width * (m_AnchorMin.x + (m_AnchorMax.x - m_AnchorMin.x) * m_Pivot.x),
-					pr.y + pr.height * (m_AnchorMin.y + (m_AnchorMax.y - m_AnchorMin.y) * m_Pivot.y));
-			}
-		}
+		public Rect rect { get { return new Rect(-0.5f * m_SizeDelta.x, -0.5f * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); } }
 
 		public Vector2 anchoredPosition
 		{
-			get
-			{
-				Vector2 reference = anchorReference;
-				return new Vector2(m_LocalPosition.x - reference.x, m_LocalPosition.y - reference.y);
-			}
-			set
-			{
-				Vector2 reference = anchorReference;
-				m_LocalPosition = new Vector3(reference.x + value.x, reference.y + value.y, m_LocalPosition.z);
-			}
+			get { return new Vector2(m_LocalPosition.x, m_LocalPosition.y); }
+			set { m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); }
 		}
 
 		internal override void CopyFrom(Transform other)
@@ -208,9 +157,6 @@ namespace UnityEngine
 			RectTransform r = other as RectTransform;
 			if (r != null)
 			{
-				m_AnchorMin = r.m_AnchorMin;
-				m_AnchorMax = r.m_AnchorMax;
-				m_Pivot = r.m_Pivot;
 				m_SizeDelta = r.m_SizeDelta;
 			}
 		}

@@ -68,8 +68,6 @@ namespace UnityEngine.EventSystems
 
 		/// <summary>Screen position now.</summary>
 		public Vector2 position { get; set; }
-		/// <summary>Movement since the last event.</summary>
-		public Vector2 delta { get; set; }
 		/// <summary>Screen position where the press began.</summary>
 		public Vector2 pressPosition { get; set; }
 		public InputButton button { get; set; }

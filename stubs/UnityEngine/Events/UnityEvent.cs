@@ -82,9 +82,6 @@ namespace UnityEngine.Events
 			persistentCalls[index].callState = state;
 		}
 
-		/// <summary>Removes the runtime listeners; persistent ones stay, as in Unity.</summary>
-		public abstract void RemoveAllListeners();
-
 		/// <summary>Stand-in host API: wires methodName of target as the inspector does.</summary>
 		public void AddPersistentListener(Object target, string methodName)
 		{
@@ -122,7 +119,6 @@ namespace UnityEngine.Events
 		UnityAction listeners;
 
 		public void AddListener(UnityAction call) { listeners += call; }
-		public override void RemoveAllListeners() { listeners = null; }
 
 		/// <summary>Stand-in host API: a persistent listener given as a delegate.</summary>
 		public void AddPersistentListener(UnityAction call) { AddPersistentDelegate(call); }
@@ -144,7 +140,6 @@ namespace UnityEngine.Events
 		UnityAction<T0> listeners;
 
 		public void AddListener(UnityAction<T0> call) { listeners += call; }
-		public override void RemoveAllListeners() { listeners = null; }
 
 		/// <summary>Stand-in host API: a persistent listener given as a delegate.</summary>
 		public void AddPersistentListener(UnityAction<T0> call) { AddPersistentDelegate(call); }

@@ -5,8 +5,8 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
 	/// <summary>
-	/// The normalized positions relate the content's rectangle to the view's (the viewport, else
-	/// this object's RectTransform), both measured in the view's local space: 0 shows the content's
+	/// The normalized positions relate the content's rectangle to the view's (this object's
+	/// RectTransform), both measured in the view's local space: 0 shows the content's
 	/// left (bottom) edge, 1 its right (top) edge. Setting one moves the content. Dragging with the
 	/// left button moves the content with the pointer (screen positions taken as world positions,
 	/// as on an overlay canvas) and keeps it within the view; there is no inertia or elasticity.
@@ -14,7 +14,6 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		public RectTransform content;
-		public RectTransform viewport;
 		public bool horizontal = true;
 		public bool vertical = true;
 
@@ -25,7 +24,7 @@ namespace UnityEngine.UI
 		public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
 		public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
 
-		Transform view { get { return viewport != null ? (Transform)viewport : transform; } }
+		Transform view { get { return transform; } }
 
 		Rect viewRect
 		{

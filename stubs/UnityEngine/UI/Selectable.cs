@@ -32,7 +32,7 @@ namespace UnityEngine.UI
 			for (Transform t = transform; t != null; t = t.parent)
 			{
 				bool stop = false;
-				foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+				foreach (CanvasGroup group in t.gameObject.GetComponents<CanvasGroup>())
 				{
 					if (!group.enabled)
 					{
@@ -72,32 +72,24 @@ namespace UnityEngine.UI
 	}
 
 	/// <summary>
-	/// value stays within minValue..maxValue (rounded when the serialized m_WholeNumbers is set); a
-	/// change of value, also one caused by a new minValue or maxValue, invokes onValueChanged with
-	/// the new value.
+	/// value stays within 0..maxValue; a change of value, also one caused by a new maxValue,
+	/// invokes onValueChanged with the new value.
 	/// </summary>
 	public class Slider : Selectable
 	{
 		[Serializable]
 		public class SliderEvent : UnityEvent<float> { }
 
-		[SerializeField] float m_MinValue = 0f;
 		[SerializeField] float m_MaxValue = 1f;
-		[SerializeField] bool m_WholeNumbers;
 		[SerializeField] float m_Value;
 		public SliderEvent onValueChanged = new SliderEvent();
 
-		public float minValue { get { return m_MinValue; } set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
 		public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } } }
-		public float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value); } }
+		public float value { get { return m_Value; } set { Set(value); } }
 
 		void Set(float input)
 		{
-			float newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-			if (m_WholeNumbers)
-			{
-				newValue = Mathf.Round(newValue);
-			}
+			float newValue = Mathf.Clamp(input, 0f, m_MaxValue);
 			if (m_Value == newValue)
 			{
 				return;
