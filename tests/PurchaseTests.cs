@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using Prime31;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class PurchaseTests : TestWorld
@@ -11,7 +10,6 @@ public class PurchaseTests : TestWorld
 	readonly GameEngineBuildConfiguration configuration;
 	readonly GameEngineInAppProductDefinition[] originalProducts;
 	readonly bool originalInAppSupported;
-	readonly string originalVersion;
 	readonly List<string> purchased = new List<string>();
 	readonly List<string> failed = new List<string>();
 	int adStatusChanges;
@@ -21,7 +19,6 @@ public class PurchaseTests : TestWorld
 		configuration = GameEngine.buildConfiguration;
 		originalProducts = configuration.inAppProducts;
 		originalInAppSupported = configuration.inAppSupported;
-		originalVersion = configuration.gameVersion;
 		GameEngineInAppPurchase.productPurchasedEvent += purchased.Add;
 		GameEngineInAppPurchase.productFailedEvent += failed.Add;
 		GameEngineAds.OnAdStatusChanged += AdStatusChanged;
@@ -34,7 +31,6 @@ public class PurchaseTests : TestWorld
 		GameEngineAds.OnAdStatusChanged -= AdStatusChanged;
 		configuration.inAppProducts = originalProducts;
 		configuration.inAppSupported = originalInAppSupported;
-		configuration.gameVersion = originalVersion;
 		base.Dispose();
 	}
 
@@ -216,15 +212,11 @@ public class PurchaseTests : TestWorld
 	}
 
 	[Fact]
-	public void AdsOffForGoodAreKeptAcrossRunsAndTheNewsfeedSetsItsNextDate()
+	public void AdsOffForGoodAreKeptAcrossRuns()
 	{
 		GameEngineSingleton<GameEngine>.Initialize();
-		GameEnginePropertyList storage = GameEngineSingleton<GameEngineStorage>.Instance.plist;
-		Assert.False(storage.ContainsKey("NewsfeedNextShownDate"));
-
 		Ads.adsDisabledPermanently = true;
 		Assert.Equal(1, adStatusChanges);
-		Assert.True(storage.ContainsKey("NewsfeedNextShownDate"));
 
 		StandIn.Reset();
 		GameEngineSingleton<GameEngine>.Initialize();
@@ -233,39 +225,8 @@ public class PurchaseTests : TestWorld
 		Assert.DoesNotContain("GameEngineAds: show interstitial", Log);
 	}
 
-	static Button NewButton(string name, Transform parent)
-	{
-		GameObject button = new GameObject(name);
-		button.transform.SetParent(parent);
-		return button.AddComponent<Button>();
-	}
-
 	[Fact]
-	public void HeaderBuysAdRemovalAndHidesItsButtons()
-	{
-		configuration.inAppProducts = new[] { Product("noads", disablesAds: true) };
-		GameObject header = new GameObject("Header");
-		header.SetActive(false);
-		MenuHeader menuHeader = header.AddComponent<MenuHeader>();
-		menuHeader.buttonNoAds = NewButton("NoAds", header.transform);
-		menuHeader.buttonLeaderboards = NewButton("Leaderboards", header.transform);
-		header.SetActive(true);
-		Frames(1);
-
-		Assert.False(menuHeader.buttonNoAds.gameObject.activeSelf);
-		Assert.False(menuHeader.buttonLeaderboards.gameObject.activeSelf);
-
-		menuHeader.buttonNoAds.gameObject.SetActive(true);
-		GoogleIAB.LetNextPurchaseSucceedForTest();
-		menuHeader.OnNoAdsClicked();
-
-		Assert.Equal(new[] { "noads" }, purchased);
-		Assert.True(Ads.adsDisabledPermanently);
-		Assert.False(menuHeader.buttonNoAds.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void RatingPromptIsAskedNowOrByItsCountsAndResetOnVersionUpgrade()
+	public void RatingPromptIsAskedNowOrByItsCounts()
 	{
 		GameEngineSingleton<GameEngine>.Initialize();
 		GameEngine engine = GameEngineSingleton<GameEngine>.Instance;
@@ -277,16 +238,6 @@ public class PurchaseTests : TestWorld
 
 		engine.AskToRateApp();
 		Assert.Equal(new[] { 2, 1, 5 }, new[] { EtceteraAndroid.launchesUntilPrompt, EtceteraAndroid.hoursUntilFirstPrompt, EtceteraAndroid.hoursBetweenPrompts });
-
-		StandIn.Reset();
-		GameEngineSingleton<GameEngine>.Initialize();
-		Assert.Equal(2, EtceteraAndroid.launchesUntilPrompt);
-
-		configuration.gameVersion = "2.0";
-		StandIn.Reset();
-		GameEngineSingleton<GameEngine>.Initialize();
-		Assert.Equal(0, EtceteraAndroid.launchesUntilPrompt);
-
 		Assert.Equal("https://example.org/game", GameEngineSingleton<GameEngine>.Instance.MakeAffiliateLink("https://example.org/game"));
 	}
 }

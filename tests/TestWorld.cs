@@ -7,6 +7,9 @@ using System.Reflection;
 using Prime31;
 using Rewired;
 using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
 /// Each test starts in an empty engine world with its own data folder, fresh plug-in state and
