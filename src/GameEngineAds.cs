@@ -12,7 +12,7 @@ public class GameEngineAds : GameEngineSingleton<GameEngineAds> {
 	[HideInInspector]
 	public bool adsDisabledTemporarly;
 
-	private const string storageKey = "AdsDisabledPermanently";
+	private const string STORAGE_KEY = "AdsDisabledPermanently";
 
 	private GameEngineAds() : base() {
 	}
@@ -21,9 +21,9 @@ public class GameEngineAds : GameEngineSingleton<GameEngineAds> {
 	/// Ads are off for good (e.g. bought away); kept in storage.
 	/// </summary>
 	public bool adsDisabledPermanently {
-		get { return GameEngineSingleton<GameEngineStorage>.Instance.plist.getBool(storageKey, false); }
+		get { return GameEngineSingleton<GameEngineStorage>.Instance.plist.getBool(STORAGE_KEY, false); }
 		set {
-			GameEngineSingleton<GameEngineStorage>.Instance.plist.setBool(storageKey, value);
+			GameEngineSingleton<GameEngineStorage>.Instance.plist.setBool(STORAGE_KEY, value);
 			GameEngineSingleton<GameEngineStorage>.Instance.Save();
 			if(OnAdStatusChanged != null)
 				OnAdStatusChanged();

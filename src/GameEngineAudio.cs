@@ -19,15 +19,15 @@ public class GameEngineAudio : GameEngineSingleton<GameEngineAudio> {
 	public AudioClip audioClipClick;
 	public AudioClip audioClipClickNext;
 
-	private const string storageKey = "MuteAllAudio";
+	private const string STORAGE_KEY = "MuteAllAudio";
 
 	private GameEngineAudio() : base() {
 	}
 
 	public bool muteAllAudio {
-		get { return GameEngineSingleton<GameEngineStorage>.Instance.plist.getBool(storageKey, false); }
+		get { return GameEngineSingleton<GameEngineStorage>.Instance.plist.getBool(STORAGE_KEY, false); }
 		set {
-			GameEngineSingleton<GameEngineStorage>.Instance.plist.setBool(storageKey, value);
+			GameEngineSingleton<GameEngineStorage>.Instance.plist.setBool(STORAGE_KEY, value);
 			GameEngineSingleton<GameEngineStorage>.Instance.Save();
 		}
 	}

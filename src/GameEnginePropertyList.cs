@@ -16,7 +16,7 @@ using UnityEngine;
 /// </summary>
 public class GameEnginePropertyList : Dictionary<string, object>
 {
-	private const string dateFormat = "yyyy-MM-ddTHH:mm:ssZ";
+	private const string DATE_FORMAT = "yyyy-MM-ddTHH:mm:ssZ";
 
 	/// <summary>
 	/// Replaces the contents with the plist in the string.
@@ -134,7 +134,7 @@ public class GameEnginePropertyList : Dictionary<string, object>
 			return false;
 
 		case "date":
-			return DateTime.ParseExact(element.Value.Trim(), dateFormat, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).ToLocalTime();
+			return DateTime.ParseExact(element.Value.Trim(), DATE_FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).ToLocalTime();
 
 		default:
 			return element.Value;
@@ -167,7 +167,7 @@ public class GameEnginePropertyList : Dictionary<string, object>
 		}
 		if (value is DateTime)
 		{
-			return new XElement("date", ((DateTime)value).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture));
+			return new XElement("date", ((DateTime)value).ToUniversalTime().ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
 		}
 		if (value is int || value is long || value is short || value is byte || value is uint)
 		{

@@ -12,15 +12,15 @@ public class GameEngineQuality : GameEngineSingleton<GameEngineQuality> {
 		High
 	}
 
-	private const string storageKey = "QualityLevel";
+	private const string STORAGE_KEY = "QualityLevel";
 
 	private GameEngineQuality() : base() {
 	}
 
 	void Awake() {
 		GameEnginePropertyList plist = GameEngineSingleton<GameEngineStorage>.Instance.plist;
-		if(plist.ContainsKey(storageKey))
-			QualitySettings.SetQualityLevel(plist.getInt(storageKey, 0));
+		if(plist.ContainsKey(STORAGE_KEY))
+			QualitySettings.SetQualityLevel(plist.getInt(STORAGE_KEY, 0));
 	}
 
 	public QualityLevel GetQualityLevelEnum() {
@@ -29,7 +29,7 @@ public class GameEngineQuality : GameEngineSingleton<GameEngineQuality> {
 
 	public void SetQualityLevel(int level) {
 		QualitySettings.SetQualityLevel(level);
-		GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt(storageKey, level);
+		GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt(STORAGE_KEY, level);
 		GameEngineSingleton<GameEngineStorage>.Instance.Save();
 	}
 }

@@ -12,7 +12,7 @@ public class GameEngineSnapScrollView : MonoBehaviour
 	public event Action<int, Transform> onPageChange;
 
 	// Share of the remaining distance covered per second while moving to a page.
-	private const float snapSpeed = 10f;
+	private const float SNAP_SPEED = 10f;
 
 	private List<Transform> pages = new List<Transform>();
 	private int currentPage = -1;
@@ -69,7 +69,7 @@ public class GameEngineSnapScrollView : MonoBehaviour
 			return;
 		}
 		ScrollRect scrollRect = GetComponent<ScrollRect>();
-		float position = Mathf.Lerp(scrollRect.horizontalNormalizedPosition, targetPosition, Mathf.Min(1f, Time.unscaledDeltaTime * snapSpeed));
+		float position = Mathf.Lerp(scrollRect.horizontalNormalizedPosition, targetPosition, Mathf.Min(1f, Time.unscaledDeltaTime * SNAP_SPEED));
 		if (Mathf.Abs(position - targetPosition) < 0.001f)
 		{
 			position = targetPosition;

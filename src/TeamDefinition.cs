@@ -93,11 +93,15 @@ public class TeamDefinition : ScriptableObject
 
 	public void CalcAlternativeColor1(ref Color pants, ref Color shirt, ref Color socks)
 	{
-		pants = colShirt1; shirt = colPants1; socks = colSocks1;
+		pants = colShirt1;
+		shirt = colPants1;
+		socks = colSocks1;
 	}
 
 	public void CalcAlternativeColor2(ref Color pants, ref Color shirt, ref Color socks)
 	{
-		pants = colShirt2; shirt = colPants2; socks = colSocks2;
+		pants = colShirt2;
+		shirt = colPants2;
+		socks = colSocks2;
 	}
 }
