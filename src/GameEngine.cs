@@ -68,7 +68,7 @@ public class GameEngine : GameEngineSingleton<GameEngine>
 			GameEngineBuildSettings buildSettings = GameEngineBuildSettings.getPrefab();
 
 			_buildConfiguration = buildSettings.GetActiveConfiguration();
-			if(buildConfiguration == null)
+			if(_buildConfiguration == null)
 			{
 				Debug.LogError("GameEngine: Build error. No configuration active or missing. Built with: '" + buildSettings.activeConfigurationName + "'");
 				return;

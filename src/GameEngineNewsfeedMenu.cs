@@ -48,14 +48,12 @@ public class GameEngineNewsfeedMenu : MonoBehaviour
 		// picks the right button, otherwise the left.
 		float closePosition = Random.value;
 
-		// Config values are in milliseconds and are converted to seconds; the inspector value is
-		// scaled up to serve as the default, so 2.0 s becomes 2000 and back to 2.0.
-		timeCloseButtonDelay = GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getFloat("Newsfeed/CloseButtonDelay", timeCloseButtonDelay*1000) / 1000;
-		timeCloseButtonFadeIn = GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getFloat("Newsfeed/CloseButtonFade", timeCloseButtonFadeIn*1000) / 1000;
-
-		// This null check comes after appConfig has already been dereferenced above, so it only
-		// guards the position lookup.
 		if(GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig != null) {
+
+			// Config values are in milliseconds and are converted to seconds; the inspector value is
+			// scaled up to serve as the default, so 2.0 s becomes 2000 and back to 2.0.
+			timeCloseButtonDelay = GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getFloat("Newsfeed/CloseButtonDelay", timeCloseButtonDelay*1000) / 1000;
+			timeCloseButtonFadeIn = GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getFloat("Newsfeed/CloseButtonFade", timeCloseButtonFadeIn*1000) / 1000;
 
 			string closePositionString = GameEngineSingleton<GameEngineAppConfig>.Instance.appConfig.getString("Newsfeed/CloseButtonPosition", null);
 
@@ -193,8 +191,8 @@ public class GameEngineNewsfeedMenu : MonoBehaviour
 			buttonCloseButton.interactable = true;
 
 			// Alpha rises linearly over the fade time. With delay 2 and fade 1, at time 2.5 alpha
-			// is 1 - (3 - 2.5) = 0.5; from time 3 on it is clamped to 1.
-			canvasGroupCloseButton.alpha = 1 - ((timeCloseButtonDelay + timeCloseButtonFadeIn) - time);
+			// is 1 - (3 - 2.5) / 1 = 0.5; from time 3 on it is clamped to 1.
+			canvasGroupCloseButton.alpha = 1 - ((timeCloseButtonDelay + timeCloseButtonFadeIn) - time) / timeCloseButtonFadeIn;
 
 			if(canvasGroupCloseButton.alpha > 1.0f) {
 				canvasGroupCloseButton.alpha = 1.0f;

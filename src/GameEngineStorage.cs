@@ -272,8 +272,8 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
 		get
 		{
 			// Wall-clock seconds since this start plus the stored total, truncated. For example,
-			// 100 stored and 90.7 s elapsed gives 190. startDate is never reset, so repeated saves
-			// overwrite the total rather than adding to it again.
+			// 100 stored and 90.7 s elapsed gives 190. Both move on together at a pause, so repeated
+			// saves overwrite the total rather than adding to it again.
 			return lastPlayedSeconds + (int)DateTime.Now.Subtract (startDate).TotalSeconds;
 		}
 	}
@@ -327,7 +327,10 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
 		{
 			// Saves only when pausing, not on resume.
 			Save (true);
+			lastPlayedSeconds = playedSeconds;
 		}
+		// Time in the background is not played: counting starts again at each pause and resume.
+		startDate = DateTime.Now;
 	}
 
 	/// <summary>

@@ -369,9 +369,9 @@ public class JoypadData
 			else
 			{
 				// Stick zone is the lower-left 60% by 60% of the screen, in screen pixels with the
-				// origin at the bottom.
+				// origin at the bottom; a touch that ends outside it centres the stick as well.
 				Rect rect3 = new Rect(0, 0, Screen.width * 0.6f, Screen.height * 0.6f);
-				if (rect3.Contains(touchPos))
+				if (rect3.Contains(touchPos) || touchPhase == TouchPhase.Ended)
 				{
 					RectTransform rt = joypadVisuals.joyBack.GetComponent<RectTransform>();
 					float r = rt.rect.width * 0.5f * joypadVisuals.canvas.scaleFactor;

@@ -49,6 +49,7 @@ public class MenuGameModePartyMode : Menu
 	public PartyModePlayer activePlayer;
 	/// <summary>
 	/// Set once a round completes; the next start zeroes every player's round goals before play.
+	/// Stored under "PartyMode_ClearRoundOnStart", so it outlasts a restart.
 	/// </summary>
 	public bool clearRoundOnStart;
 	public Dialog prefabDialog;
@@ -67,6 +68,7 @@ public class MenuGameModePartyMode : Menu
 		activePlayer = null;	
 		currentRound = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("PartyMode_CurrentRound", 1);
 		lastPlayedPlayer = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("PartyMode_LastPlayedPlayer", -1);
+		clearRoundOnStart = GameEngineSingleton<GameEngineStorage>.Instance.plist.getBool("PartyMode_ClearRoundOnStart", false);
 
 		if(lastPlayedPlayer != -1)
 		{
@@ -179,6 +181,7 @@ public class MenuGameModePartyMode : Menu
 						// Persisted at once so a restart resumes in the new round.
 						currentRound++;
 						GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt("PartyMode_CurrentRound", currentRound);
+						GameEngineSingleton<GameEngineStorage>.Instance.plist.setBool("PartyMode_ClearRoundOnStart", true);
 
 						// Computed before awarding so every player is compared against the same
 						// worst rank.
@@ -415,9 +418,8 @@ public class MenuGameModePartyMode : Menu
 					p.imageWinnerRound.gameObject.SetActive(false);
 					if(clearRoundOnStart)
 					{
-						// The loser check runs first, so a tie where worst equals 1 shows the
-						// loser marker, not the winner marker.
-						if(rank == GetWorstRankInRound())
+						// As with the trophies, the worst is no loser when it is also the best.
+						if(rank != 1 && rank == GetWorstRankInRound())
 						{
 							p.imageLoserRound.gameObject.SetActive(true);
 						}
@@ -585,6 +587,7 @@ public class MenuGameModePartyMode : Menu
 		// Removing the keys makes InitializeStorage fall back to round 1 and no last player.
 		GameEngineSingleton<GameEngineStorage>.Instance.plist.Remove("PartyMode_CurrentRound");
 		GameEngineSingleton<GameEngineStorage>.Instance.plist.Remove("PartyMode_LastPlayedPlayer");
+		GameEngineSingleton<GameEngineStorage>.Instance.plist.Remove("PartyMode_ClearRoundOnStart");
 
 		foreach(PartyModePlayer p in players)
 		{
@@ -642,6 +645,7 @@ public class MenuGameModePartyMode : Menu
 			}
 
 			clearRoundOnStart = false;
+			GameEngineSingleton<GameEngineStorage>.Instance.plist.setBool("PartyMode_ClearRoundOnStart", false);
 
 			// Saved before the game starts so the turn survives leaving mid-game.
 			GameEngineSingleton<GameEngineStorage>.Instance.Save();
@@ -710,6 +714,7 @@ public class MenuGameModePartyMode : Menu
 			}
 		}
 		clearRoundOnStart = false;
+		GameEngineSingleton<GameEngineStorage>.Instance.plist.setBool("PartyMode_ClearRoundOnStart", false);
 		activePlayer.player.toPlay = false;
 
 		// Update storage with active player and current round

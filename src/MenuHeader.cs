@@ -31,8 +31,8 @@ public class MenuHeader : MonoBehaviour
 
 	public void UpdateHeader()
 	{
-		// The leaderboard button is always hidden here, so the later check cannot bring it back.
-		buttonLeaderboards.gameObject.SetActive(false);
+		// Shown unless the build has no leaderboards, as the last check below tells.
+		buttonLeaderboards.gameObject.SetActive(true);
 
 		// Both branches hide the remove-ads button, so with the code as it stands it is never
 		// shown.

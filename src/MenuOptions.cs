@@ -85,7 +85,7 @@ public class MenuOptions : Menu {
 
 	public void OnAudioChanged (bool muted) {
 		GameEngineSingleton<GameEngineAudio>.Instance.Click(false);
-		GameEngineSingleton<GameEngineAudio>.Instance.muteAllAudio = !muted;
+		GameEngineSingleton<GameEngineAudio>.Instance.muteAllAudio = muted;
 		UpdateOptions();
 		
 		// Music follows the mute flag as it stands after the assignment above.

@@ -74,7 +74,7 @@ public class MenuRecord : Menu
 	public override void OnMenuClose()
 	{	
 		hud.buttonPause.gameObject.SetActive(true);
-		
+		hud.buttonRecord.gameObject.SetActive(true);
 		
 		cameraFollow.gameObject.SetActive(true);
 		cameraGoalLeft.gameObject.SetActive(false);

@@ -377,4 +377,12 @@ public class EffectsAndHelpersTests : TestWorld
 		Assert.Equal(new[] { "Menu", "Menu" }, locations);
 		Assert.Equal("Menu", engine.location);
 	}
+
+	[Fact]
+	public void BuildWithNoActiveConfigurationLogsTheErrorAndHasNone()
+	{
+		GameEngineBuildSettings.getPrefab().activeConfigurationName = "iOS";
+		Assert.Null(GameEngine.buildConfiguration);
+		Assert.Contains("No configuration active or missing. Built with: 'iOS'", Log);
+	}
 }

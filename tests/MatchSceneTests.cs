@@ -443,6 +443,8 @@ public class MatchSceneTests : TestWorld
 		Assert.Equal(new Vector2(0.5f, 0), joypad.joy);
 		Touch(150, 400, TouchPhase.Moved);
 		Assert.Equal(new Vector2(0, 1), joypad.joy);
+		Touch(150, 600, TouchPhase.Ended);
+		Assert.Equal(Vector2.zero, joypad.joy);
 		Touch(155, 150, TouchPhase.Moved);
 		Assert.Equal(Vector2.zero, joypad.joy);
 	}
@@ -510,7 +512,7 @@ public class MatchSceneTests : TestWorld
 		Assert.Equal(live, ball.x);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(menuRecord.gameObject.activeSelf || Game.playbackModeActive);
-		Assert.True(hud.buttonPause.gameObject.activeSelf && joypad.showControls);
+		Assert.True(hud.buttonPause.gameObject.activeSelf && hud.buttonRecord.gameObject.activeSelf && joypad.showControls);
 		Assert.True(AnimatorOf(game.sticks[0]).enabled);
 	}
 

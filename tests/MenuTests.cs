@@ -300,7 +300,7 @@ public class MenuTests : TestWorld
 			new[] { options.imageQualityLow, options.imageQualityMedium, options.imageQualityHigh, options.imageSoundOn, options.imageSoundOff }.Select(i => i.color));
 
 		options.OnQualityChanged(0);
-		options.OnAudioChanged(false);
+		options.OnAudioChanged(true);
 		Assert.Equal(new[] { Color.green, Color.black, Color.black, Color.black, Color.green },
 			new[] { options.imageQualityLow, options.imageQualityMedium, options.imageQualityHigh, options.imageSoundOn, options.imageSoundOff }.Select(i => i.color));
 		Assert.True(audio.muteAllAudio && !audio.audioSourceBackground.isPlaying);
@@ -323,7 +323,11 @@ public class MenuTests : TestWorld
 		header.menuOptions = options;
 		header.gameObject.SetActive(true);
 		Frames(1);
-		Assert.False(header.buttonNoAds.gameObject.activeSelf || header.buttonLeaderboards.gameObject.activeSelf);
+		Assert.False(header.buttonNoAds.gameObject.activeSelf);
+		Assert.True(header.buttonLeaderboards.gameObject.activeSelf);
+		GameEngine.buildConfiguration.leaderboardsSupported = false;
+		header.UpdateHeader();
+		Assert.False(header.buttonLeaderboards.gameObject.activeSelf);
 
 		header.OnMenuOptions();
 		Assert.True(options.IsOpen && options.panelRestorePurchases.gameObject.activeSelf);

@@ -542,6 +542,17 @@ public class SeasonTests : TestWorld
 		menu.SimulateWin();
 		Assert.Equal((0, 0), (menu.players[1].player.goalsSelfRound, menu.players[1].player.goalsOtherRound));
 		Assert.Equal(menu.players[1], menu.activePlayer);
+
+		// Round 2 ends and the app restarts before round 3 starts, which still clears the round goals.
+		menu.SimulateWin();
+		menu.SimulateWin();
+		Assert.Equal("Round 3", menu.labelGamesPlayed.text);
+		Application.Quit();
+		Frames(1);
+		StandIn.Reset();
+		menu = Party(3);
+		menu.SimulateWin();
+		Assert.All(menu.players.Take(2), p => Assert.Equal((0, 0), (p.player.goalsSelfRound, p.player.goalsOtherRound)));
 	}
 
 	[Fact]

@@ -119,6 +119,9 @@ public class StorageConfigNewsfeedTests : TestWorld
 		storage.startDate = DateTime.Now.AddSeconds(-50);
 		storage.lastPlayedSeconds = 100;
 		StandIn.Pause(true);
+		storage.startDate = storage.startDate.AddSeconds(-1000);	// a while in the background
+		StandIn.Pause(false);
+		StandIn.Pause(true);
 		StandIn.Reset();
 		storage = Storage;
 		Assert.Equal(2, storage.plist.getInt("StartCount", 0));

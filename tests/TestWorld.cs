@@ -40,6 +40,9 @@ public abstract class TestWorld : IDisposable
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly)
 					field.SetValue(null, null);
+		// A fresh start also reads the build settings again.
+		typeof(GameEngine).GetField("_buildConfiguration", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		GameEngine._gameConfiguration = null;
 		ReInput.controllers.joystickCount = 0;
 		EtceteraAndroid.resetAskForReview();
 		QualitySettings.SetQualityLevel(1);
