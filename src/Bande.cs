@@ -30,7 +30,7 @@ public class Bande : MonoBehaviour {
 			// the slide itself uses scaled time.
 			timeUntilScroll -= Time.unscaledDeltaTime;
 			if(timeUntilScroll < 0){
-				timeUntilScroll = 3f;
+				timeUntilScroll = timeBetweenScroll;
 				scroll = true;
 			}
 		}

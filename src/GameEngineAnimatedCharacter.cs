@@ -155,6 +155,7 @@ public class GameEngineAnimatedCharacter : MonoBehaviour {
 	public virtual void EnableRagdoll()
 	{
 		this.isRagdoll = true;
+		this.isAnimated = false;
 		
 		if (this.parentAnimator != null)
 		{

@@ -170,8 +170,8 @@ public class MenuMain: Menu
 
 		PlayerProfile playerProfile = GameEngineSingleton<PlayerProfile>.Instance;
 		playerProfile.selectedGameModeDefinition = playerProfile.gameModeDefinitions.Find (x => x.name.Contains ("QuickGame"));
-		playerProfile.selectedTeam1 = playerProfile.teamDefinitions [UnityEngine.Random.Range (0, playerProfile.teamDefinitions.Count - 1)];
-		playerProfile.selectedTeam2 = playerProfile.teamDefinitions [UnityEngine.Random.Range (0, playerProfile.teamDefinitions.Count - 1)];
+		playerProfile.selectedTeam1 = playerProfile.teamDefinitions [UnityEngine.Random.Range (0, playerProfile.teamDefinitions.Count)];
+		playerProfile.selectedTeam2 = playerProfile.teamDefinitions [UnityEngine.Random.Range (0, playerProfile.teamDefinitions.Count)];
 		playerProfile.teamColors [0] = 0;
 		playerProfile.teamColors [1] = 1;
 		playerProfile.level = 2;

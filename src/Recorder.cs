@@ -285,9 +285,10 @@ public class Recorder : MonoBehaviour {
 	}
 	
 	public void PlaybackSeek(int position) {
-		// This clamps only the upper bound, so a negative position is passed straight through.
-		if (position > writePos) {
-			position = writePos;
+		// This clamps only the upper bound, to the last recorded frame, so a negative position is
+		// passed straight through.
+		if (position > PlaybackSize()) {
+			position = PlaybackSize();
 		}
 		readPos = position;
 		PlaybackCurrentFrame();
@@ -298,9 +299,9 @@ public class Recorder : MonoBehaviour {
 	}
 
 	public int PlaybackSize() {
-		// This assumes the buffer has been normalized or has never wrapped, and an empty recording
-		// gives 0.
-		var size = writePos - 1;
+		// The last valid index. This assumes the buffer has been normalized (newest frame at
+		// writePos) or has never wrapped, and an empty recording gives 0.
+		var size = wrapped ? writePos : writePos - 1;
 		if (size < 0) {
 			size = 0;
 		}

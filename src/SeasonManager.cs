@@ -916,7 +916,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
             else    // simu result
             {
                 // calc both random numbers
-                float rand1 = UnityEngine.Random.value * team1.winFactor + team2.winFactor;
+                float rand1 = UnityEngine.Random.value * team1.winFactor + team1.winFactor;
                 float rand2 = UnityEngine.Random.value * team2.winFactor + team2.winFactor;
                 if (rand1 - rand2 > 15)
                 {
