@@ -246,6 +246,7 @@ public class GameEngineNewsfeedMenu : MonoBehaviour
 	{
 		WWW www = new WWW(url);
 		yield return www;
+		www.Dispose();
 	}
 	
 	public void OnImageClicked()

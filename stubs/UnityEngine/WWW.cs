@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : CustomYieldInstruction
+	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -143,6 +143,12 @@ namespace UnityEngine
 			{
 				Finish(null, e.InnerException != null ? e.InnerException.Message : e.Message);
 			}
+		}
+
+		/// <summary>Releases the request's data; the stand-in has no native resources beyond it.</summary>
+		public void Dispose()
+		{
+			data = null;
 		}
 
 		void Finish(byte[] result, string failure)
