@@ -139,15 +139,15 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
     public void submitScoreAndAchievement(TeamDefinition team1, TeamDefinition team2, int goalDifference, int level)
     {
         // The persisted win counter unlocks the first-win achievement on exactly the first win.
-        int no = SeasonManager.Instance.loadValue(StorageKey.GamesWon) + 1;
-        SeasonManager.Instance.saveValue(StorageKey.GamesWon, no);
-        if (no == 1)
+        int gamesWon = SeasonManager.Instance.loadValue(StorageKey.GamesWon) + 1;
+        SeasonManager.Instance.saveValue(StorageKey.GamesWon, gamesWon);
+        if (gamesWon == 1)
         {
             GameEngineGameCenter.Instance.UnlockAchievement(Defs.achievementFirstWin);
         }
 
         // calc world ranking leaderboard score
-        int lbs = SeasonManager.Instance.loadValue(StorageKey.LeaderboardWorldRankings);
+        int leaderboardScore = SeasonManager.Instance.loadValue(StorageKey.LeaderboardWorldRankings);
         int rank1 = (team1.offense + team1.defense + team1.goal);
         int rank2 = (team2.offense + team2.defense + team2.goal);
         // The score gain grows when the opponent is stronger and with the goal difference, then is
@@ -156,8 +156,8 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         int addValue = 200 + (rank2 - rank1);
         addValue += goalDifference * 10;
         addValue *= (level + 1);
-        lbs += addValue;
-        SeasonManager.Instance.saveValue(StorageKey.LeaderboardWorldRankings, lbs);
+        leaderboardScore += addValue;
+        SeasonManager.Instance.saveValue(StorageKey.LeaderboardWorldRankings, leaderboardScore);
         GameEngineStorage.Instance.Save();
 
         // submit combined value
@@ -165,11 +165,11 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         {
             if (GameEngineDevice.Instance.platform == GameEngineDevice.Platform.Amazon)
             {
-                GameEngineGameCenter.Instance.SubmitScore(lbs, Defs.leaderboardWorldRankingsAmazon);
+                GameEngineGameCenter.Instance.SubmitScore(leaderboardScore, Defs.leaderboardWorldRankingsAmazon);
             }
             else
             {
-                GameEngineGameCenter.Instance.SubmitScore(lbs, Defs.leaderboardWorldRankings);
+                GameEngineGameCenter.Instance.SubmitScore(leaderboardScore, Defs.leaderboardWorldRankings);
             }
         }
     }
@@ -370,7 +370,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         int round = loadSeasonValue(season, StorageKey.SeasonRound);
         // SeasonRound is 1-based and is advanced past the last round once the round-robin is
         // complete.
-        return round > season.rounds ? true : false;
+        return round > season.rounds;
     }
 
     public bool isKOFinished(SeasonDefinition season)
@@ -578,15 +578,15 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         if ((teamCount & 1) == 1) teamCount++;  // odd count -> add 1 for dummy team
 
         // round within one round robin set
-        int rroundWithinSet = round;
+        int roundWithinSet = round;
         // Rounds beyond one full round-robin set wrap around, e.g. with 6 teams, round 7 maps to
         // table row 2.
-        while (rroundWithinSet > (teamCount - 1))
+        while (roundWithinSet > (teamCount - 1))
         {
-            rroundWithinSet -= teamCount - 1;
+            roundWithinSet -= teamCount - 1;
         }
 
-        int foundTeamNo = season.roundTable[rroundWithinSet - 1, teamNo];
+        int foundTeamNo = season.roundTable[roundWithinSet - 1, teamNo];
         if (foundTeamNo != -1)
         {
             // Home and away alternate by round parity.
@@ -619,10 +619,10 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
             }
         }
 
-        int rroundWithinSet = round;
+        int roundWithinSet = round;
 
         // No wrap is applied here, so round must stay within the roundTable rows.
-        int foundTeamNo = season.roundTable[rroundWithinSet - 1, teamNo];
+        int foundTeamNo = season.roundTable[roundWithinSet - 1, teamNo];
         if (foundTeamNo != -1)
         {
             home = (round & 1) == 0;
@@ -647,8 +647,8 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         int[] yMax = { 4, 4, 2, 2, 1, 1, 1 };
         // With 8 KO teams the round-of-16 columns 0 and 6 are skipped, so the walk starts at the
         // quarterfinals.
-        int l = season.KoTeams == 16 ? 0 : 2;
-        for (int i = l; i < 7; i++)
+        int firstIndex = season.KoTeams == 16 ? 0 : 2;
+        for (int i = firstIndex; i < 7; i++)
         {
             int x = xValues[i];
             for (int y = 0; y < yMax[i]; y++)
@@ -777,8 +777,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
             initKO(season, selectedTeam1);
         }
         // KO phase is any round after the last round-robin round, when the season has KO teams.
-        bool itsKOtime = ((round > season.rounds) && (season.KoTeams > 0));
-        return itsKOtime;
+        return ((round > season.rounds) && (season.KoTeams > 0));
     }
 
     public void ResetSeason(SeasonDefinition season)
@@ -1003,9 +1002,9 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
 
     int getBestKORound(SeasonDefinition season, TeamDefinition team, ref int rank)
     {
-        // po counts the bracket cells the team appeared in, which is how many KO rounds it
-        // reached.
-        int po = 0;
+        // roundsReached counts the bracket cells the team appeared in, which is how many KO rounds
+        // it reached.
+        int roundsReached = 0;
         rank = 999;
         TeamDefinition t1 = null, t2 = null;
         int wins1 = 0, wins2 = 0;
@@ -1018,7 +1017,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
                 loadSeasonKO(season, x, y, ref t1, ref t2, ref wins1, ref wins2);
                 if ((t1 == team) || (t2 == team))
                 {
-                    po++;
+                    roundsReached++;
 
                     if (x == 3)
                     {
@@ -1045,7 +1044,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
             }
         }
 
-        return po;
+        return roundsReached;
     }
 
     int simuKO(SeasonDefinition season, TeamDefinition selectedTeam1, TeamDefinition selectedTeam2, Game.Team won, bool userKO, int score1, int score2) // returns # of sim battles
@@ -1060,8 +1059,8 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         // within one pass.
         int[] xValues = { 0, 6, 1, 5, 2, 4, 3 };
         int[] yMax = { 4, 4, 2, 2, 1, 1, 1 };
-        int l = season.KoTeams == 16 ? 0 : 2;
-        for (int i = l; i < 7; i++)
+        int firstIndex = season.KoTeams == 16 ? 0 : 2;
+        for (int i = firstIndex; i < 7; i++)
         {
             int x = xValues[i];
             for (int y = 0; y < yMax[i]; y++)
@@ -1128,7 +1127,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
                 // commas.
                 if (scores.Length > 0)
                     scores += ",  ";
-                saveSeasonKOscores(season, x, y, scores + targetScore1.ToString() + " : " + targetScore2.ToString()); ;
+                saveSeasonKOscores(season, x, y, scores + targetScore1.ToString() + " : " + targetScore2.ToString());
 
                 simCount++;
 

@@ -51,15 +51,15 @@ public class Stick : MonoBehaviour
 		set {
 			animator.enabled = false;
 			TeamDefinition team = null;
-			int selectedTeam = 0;
+			int colorIndex = 0;
 			PlayerProfile playerProfile = PlayerProfile.Instance;
 			if (this.team == Game.Team.Team1) {
 				team = playerProfile.selectedTeam1;
-				selectedTeam = playerProfile.teamColors[0];
+				colorIndex = playerProfile.teamColors[0];
 			}
 			else {
 				team = playerProfile.selectedTeam2;
-				selectedTeam = playerProfile.teamColors[1];
+				colorIndex = playerProfile.teamColors[1];
 			}
 			if (value == Game.Role.Goal) {
 				if (team.isWoman) {
@@ -95,28 +95,28 @@ public class Stick : MonoBehaviour
 			this.isWoman = team.isWoman;
 			_role = value;
 			Color color = Color.black;
-			Color color0=color, color1=color, color2=color;
+			Color pants=color, shirt=color, socks=color;
 			// teamColors 0 and 1 select the first or second kit; 2 and 3 use derived alternatives;
 			// any other value leaves all parts black.
-			if (selectedTeam == 0) {
-				color0 = team.colPants1;
-				color1 = team.colShirt1;
-				color2 = team.colSocks1;
+			if (colorIndex == 0) {
+				pants = team.colPants1;
+				shirt = team.colShirt1;
+				socks = team.colSocks1;
 			}
-			else if (selectedTeam == 1) {
-				color0 = team.colPants2;
-				color1 = team.colShirt2;
-				color2 = team.colSocks2;
+			else if (colorIndex == 1) {
+				pants = team.colPants2;
+				shirt = team.colShirt2;
+				socks = team.colSocks2;
 			}
-			else if (selectedTeam == 2) {
-				team.CalcAlternativeColor1(ref color0, ref color1, ref color2);
+			else if (colorIndex == 2) {
+				team.CalcAlternativeColor1(ref pants, ref shirt, ref socks);
 			}
-			else if (selectedTeam == 3) {
-				team.CalcAlternativeColor2(ref color0, ref color1, ref color2);
+			else if (colorIndex == 3) {
+				team.CalcAlternativeColor2(ref pants, ref shirt, ref socks);
 			}
 			// Reads role, which is already set above, so the goalkeeper flag matches the new
 			// value.
-			ChangeCharacterColor.SetColor(this.animatedCharacter, color0, color1, color2, this.role == Game.Role.Goal);
+			ChangeCharacterColor.SetColor(this.animatedCharacter, pants, shirt, socks, this.role == Game.Role.Goal);
 		}
 		get
 		{
@@ -285,8 +285,7 @@ public class Stick : MonoBehaviour
 				transform.position = new Vector3(transform.position.x, pos3d.y, transform.position.z);
 				pos3d = new Vector3(GetComponent<Rigidbody>().position.x, pos3d.y, GetComponent<Rigidbody>().position.z);
 				GetComponent<Rigidbody>().velocity = new Vector3(runDir.x * 10f, 0f, runDir.y * 10f);
-				bool hasCtrl = game.HasCtrl(KI, true);
-				if (hasCtrl)
+				if (game.HasCtrl(KI, true))
 				{
 					// A controlled player touching something with the stick released stops at the
 					// point reached, so it does not keep pushing into the obstacle.
@@ -383,7 +382,7 @@ public class Stick : MonoBehaviour
 		// or after a goal or the end of the match.
 		spriteRendererControl.enabled = !playerProfile.demo && !playerProfile.autoRun && game.endMatch == 0 && game.goal == 0 && (hasCtrl || (KI == game.passTarget));
 		spriteRendererArrow.enabled = (spriteRendererControl.enabled && hasCtrl);
-		if ((playerProfile.players > 1) && (hasCtrl != false))
+		if ((playerProfile.players > 1) && hasCtrl)
 		{
 			if (joypad.currentJoypad == 0)
 			{
@@ -588,25 +587,24 @@ public class Stick : MonoBehaviour
 
 	void Anim()
 	{
-		float impulse, recvRandom;
-		float ballSpeed, speedCoeff;
+		float impulse, downForce;
+		float ballSpeed;
 		float jumpAngle, jumpSin, jumpStrength;
 		float timerCoeff, timerAngle, tripSin, tripStrength;
 		float slideAngle, slideSin, slideEnd;
 		float jumpAngle2, jumpSin2, timerAngle2, timerSin2;
-		float divingSin, divingPhase;
-		float vereinfacher, curRunningSpeed, curRunningSpeedCoeff;
+		float arcAngle, arcHeight;
+		float diveDistance, distToRunTo, curRunningSpeedCoeff;
 
-		Vector3 feet = animatedCharacter.transformLeftFoot.position;
 		// Negative of the lower foot height plus 0.1; adding half of it each frame eases pos3d.y
 		// so the lower foot settles near 0.1 height.
-		float oldPosY = -Mathf.Min(feet.y, animatedCharacter.transformRightFoot.position.y) + 0.1f;
+		float heightCorrection = -Mathf.Min(animatedCharacter.transformLeftFoot.position.y, animatedCharacter.transformRightFoot.position.y) + 0.1f;
 
 		// Once the head is below 0.5, the head height drives the correction instead, lifting the
 		// body until the head is back at 0.5.
 		if (animatedCharacter.bodyHead.position.y < 0.5f)
 		{
-			oldPosY = 0.5f - animatedCharacter.bodyHead.position.y;
+			heightCorrection = 0.5f - animatedCharacter.bodyHead.position.y;
 		}
 
 		if (faint != 0)
@@ -648,11 +646,11 @@ public class Stick : MonoBehaviour
 				}
 				else
 				{
-					recvRandom = -3000f;
+					downForce = -3000f;
 
 					animatedCharacter.bodyPelvis.AddForce(
 						  0f
-						, recvRandom
+						, downForce
 						, 0f
 					);
 				}
@@ -690,14 +688,14 @@ public class Stick : MonoBehaviour
 				}
 				else
 				{
-					pos3d.y += oldPosY * 0.5f;
+					pos3d.y += heightCorrection * 0.5f;
 				}
 				curSpeed *= 0.92f;
 			}
 			else if (trip == 2)
 			{
 				curSpeed = 0.05f;
-				pos3d.y += oldPosY * 0.5f;
+				pos3d.y += heightCorrection * 0.5f;
 			}
 			pos3d.x += runDir.x * curSpeed;
 			pos3d.z += runDir.y * curSpeed;
@@ -744,11 +742,11 @@ public class Stick : MonoBehaviour
 			if (goaljump == 1)
 			{
 				runDir.Set(runTo.x - pos3d.x, runTo.z - pos3d.z);
-				vereinfacher = runDir.magnitude;
+				diveDistance = runDir.magnitude;
 				runDir.Normalize();
 				// Dive speed is 0.0333 of the distance to runTo, capped at 0.25 per step, e.g. 6
 				// units gives 0.2.
-				curSpeed = vereinfacher * 0.0333f;
+				curSpeed = diveDistance * 0.0333f;
 				if (curSpeed > 0.25f)
 				{
 					curSpeed = 0.25f;
@@ -766,7 +764,7 @@ public class Stick : MonoBehaviour
 			else
 			{
 				curSpeed *= 0.92f;
-				pos3d.y += oldPosY * 0.5f;
+				pos3d.y += heightCorrection * 0.5f;
 			}
 			pos3d.x += runDir.x * curSpeed;
 			pos3d.z += runDir.y * curSpeed;
@@ -779,7 +777,7 @@ public class Stick : MonoBehaviour
 		else
 		if (standup != 0)
 		{
-			pos3d.y += oldPosY * 0.5f;
+			pos3d.y += heightCorrection * 0.5f;
 			if (timer > 0.5f && !IsAnimationRunning("StandUpBack") && !IsAnimationRunning("StandUpFront"))
 			{
 				doStand();
@@ -789,8 +787,7 @@ public class Stick : MonoBehaviour
 		if (receive > 0)
 		{
 			ballSpeed = ball.speed / 70f;
-			speedCoeff = ballSpeed;
-			if (speedCoeff > 0.1f && curSpeed > speedCoeff)
+			if (ballSpeed > 0.1f && curSpeed > ballSpeed)
 			{
 				curSpeed = 0f;
 			}
@@ -816,7 +813,7 @@ public class Stick : MonoBehaviour
 				curSpeed *= 0.95f;
 			}
 			// A standing reception lasts 0.3 s and a jumping one 0.5 s.
-			if ((jump == 0 && timer > 0.30000001f) || (jump != 0 && timer > 0.5f))
+			if ((jump == 0 && timer > 0.3f) || (jump != 0 && timer > 0.5f))
 			{
 				doStand();
 			}
@@ -831,8 +828,8 @@ public class Stick : MonoBehaviour
 			{
 				timerAngle2 = timer / 0.5f * Game.pi;
 				timerSin2 = Mathf.Sin(timerAngle2);
-				divingPhase = 1.5f;
-				pos3d.y = timerSin2 * divingPhase;
+				arcHeight = 1.5f;
+				pos3d.y = timerSin2 * arcHeight;
 			}
 			if (!IsAnimationRunning(AnimationState.Kick))
 			{
@@ -847,9 +844,9 @@ public class Stick : MonoBehaviour
 			curSpeed *= 0.75f;
 			if (timer >= 0.1f && timer <= 0.6f)
 			{
-				divingSin = (timer - 0.1f) / 0.5f * Game.pi;
-				divingPhase = 1.5f;
-				pos3d.y = Mathf.Sin(divingSin) * divingPhase;
+				arcAngle = (timer - 0.1f) / 0.5f * Game.pi;
+				arcHeight = 1.5f;
+				pos3d.y = Mathf.Sin(arcAngle) * arcHeight;
 			}
 			if (!IsAnimationRunning(AnimationState.Header))
 			{
@@ -876,9 +873,9 @@ public class Stick : MonoBehaviour
 			pos3d.z += runDir.y * curSpeed;
 			if (timer > 0.1f && timer <= 0.6f)
 			{
-				divingSin = (timer - 0.1f) / 0.5f * Game.pi;
-				divingPhase = 2.5f;
-				pos3d.y = Mathf.Sin(divingSin) * divingPhase;
+				arcAngle = (timer - 0.1f) / 0.5f * Game.pi;
+				arcHeight = 2.5f;
+				pos3d.y = Mathf.Sin(arcAngle) * arcHeight;
 			}
 			if (timer > 0.6f && !IsAnimationRunning(AnimationState.ChearJump))
 			{
@@ -888,7 +885,7 @@ public class Stick : MonoBehaviour
 		else
 		if (dance != 0)
 		{
-			pos3d.y += oldPosY * 0.5f;
+			pos3d.y += heightCorrection * 0.5f;
 			if (timer > 0.1f)
 			{
 				// The dance selector is cleared after 0.1 s so the dance does not restart once its
@@ -925,13 +922,13 @@ public class Stick : MonoBehaviour
 		}
 		else
 		{
-			pos3d.y += oldPosY * 0.5f;
+			pos3d.y += heightCorrection * 0.5f;
 
 			runDir.Set(runTo.x - pos3d.x, runTo.z - pos3d.z);
-			curRunningSpeed = runDir.magnitude;
+			distToRunTo = runDir.magnitude;
 			runDir.Normalize();
 			// Closer than 0.25 counts as arrived; the player stops and run and curSpeed are reset.
-			if (curRunningSpeed > 0.25f && !dontMove)
+			if (distToRunTo > 0.25f && !dontMove)
 			{
 				curRunningSpeedCoeff = 0.18f;
 				if (defend != 0.0f && !dontWalk)
@@ -955,7 +952,7 @@ public class Stick : MonoBehaviour
 
 				// If this step covers more than the remaining distance, the player lands exactly
 				// on runTo instead of overshooting.
-				if (curSpeed > curRunningSpeed)
+				if (curSpeed > distToRunTo)
 				{
 					pos3d = runTo;
 				}
@@ -985,11 +982,10 @@ public class Stick : MonoBehaviour
 
 	public bool canRun()
 	{
-		bool _active = true;
 		// Also requires active, so an inactive player is never ready to run; run, throwin, dance
 		// and chearJump do not block.
 		return faint == 0 && standup == 0 && receive == 0 && jump == 0 && pass == 0 && kick == 0 &&
-			trip == 0 && slide == 0 && goaljump == 0 && active == _active;
+			trip == 0 && slide == 0 && goaljump == 0 && active;
 	}
 
 	public void doStand()
