@@ -57,8 +57,8 @@ public class CameraMove : MonoBehaviour {
 	
 	void Update() {
 
-        float width = (float)Screen.width;
-        float height = (float)Screen.height;
+        float width = Screen.width;
+        float height = Screen.height;
         float aspect = width / height;
         if ( aspect < 1.35f ) {
             GetComponent<Camera>().fieldOfView = 11.5f;

@@ -119,8 +119,8 @@ public class GameEngineAnimatedCharacter : MonoBehaviour {
 		}
 
 		character.characterDelegate = null;
-		// The cast only tests for null. With no listener passed, the clone keeps a null delegate.
-		if (animatedCharacterInterface as IGameEngineAnimatedCharacter != null)
+		// With no listener passed, the clone keeps a null delegate.
+		if (animatedCharacterInterface != null)
 		{
 			character.characterDelegate = animatedCharacterInterface;
 		}

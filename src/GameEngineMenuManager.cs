@@ -35,15 +35,15 @@ public class GameEngineMenuManager : MonoBehaviour
 
     private void OpenMenu(GameEngineMenu menu, float overrideOpenMenuTime = -1f)
     {
-        float num = menu.openDelayTime;
+        float openDelayTime = menu.openDelayTime;
         if (overrideOpenMenuTime != -1f)
         {
-            num = overrideOpenMenuTime;
+            openDelayTime = overrideOpenMenuTime;
         }
 
-        if (num != 0f)
+        if (openDelayTime != 0f)
         {
-            Invoke("DelayedOpenMenu", num);
+            Invoke("DelayedOpenMenu", openDelayTime);
         }
         else
         {
@@ -53,7 +53,7 @@ public class GameEngineMenuManager : MonoBehaviour
 
     public void ShowMenu(GameEngineMenu menu, bool setPrevious = true, float overrideOpenMenuTime = -1f)
     {
-        GameEngineMenu currentMenu = CurrentMenu;
+        GameEngineMenu previousMenu = CurrentMenu;
         if (CurrentMenu == menu)
         {
             return;
@@ -66,13 +66,13 @@ public class GameEngineMenuManager : MonoBehaviour
 
         CurrentMenu = menu;
 
-        if ((bool)CurrentMenu)
+        if (CurrentMenu)
         {
             CurrentMenu.gameObject.SetActive(true);
             CurrentMenu.gameObject.SetActive(true);
             if (setPrevious)
             {
-                CurrentMenu.previousMenu = currentMenu;
+                CurrentMenu.previousMenu = previousMenu;
             }
             CurrentMenu.gameObject.transform.SetAsLastSibling();
             OpenMenu(CurrentMenu, overrideOpenMenuTime);
@@ -113,9 +113,9 @@ public class GameEngineMenuManager : MonoBehaviour
         GameEngineMenu lastMenu = CurrentMenu;
         CurrentMenu = menu;
 
-        if ((bool)CurrentMenu)
+        if (CurrentMenu)
         {
-            CurrentMenu.gameObject.SetActive(value: true);
+            CurrentMenu.gameObject.SetActive(true);
             CurrentMenu.gameObject.SetActive(true);
             CurrentMenu.previousMenu = null;
             CurrentMenu.gameObject.transform.SetAsLastSibling();
@@ -165,10 +165,10 @@ public class GameEngineMenuManager : MonoBehaviour
     /// </summary>
     public static GameEngineMenuManager globalMenuManager()
     {
-        GameObject theConsoleGameObject = GameObject.Find("MenuManager");
-        if (theConsoleGameObject != null)
+        GameObject theMenuManagerGameObject = GameObject.Find("MenuManager");
+        if (theMenuManagerGameObject != null)
         {
-            GameEngineMenuManager theMenuManager = theConsoleGameObject.GetComponent<GameEngineMenuManager>();
+            GameEngineMenuManager theMenuManager = theMenuManagerGameObject.GetComponent<GameEngineMenuManager>();
             if (theMenuManager != null)
             {
                 return theMenuManager;

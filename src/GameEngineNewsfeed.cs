@@ -290,7 +290,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 
 	void ShowNewsfeed(GameEngineNewsfeedFeed feed)
 	{
-		gameEngineNewsFeedMenu = ((GameObject)Instantiate(gameEngineNewsFeedMenuPrefab)).GetComponent<GameEngineNewsfeedMenu>();
+		gameEngineNewsFeedMenu = Instantiate(gameEngineNewsFeedMenuPrefab).GetComponent<GameEngineNewsfeedMenu>();
 		gameEngineNewsFeedMenu.feed = feed;
 		gameEngineNewsFeedMenu.menuManager = GameEngineMenuManager.globalMenuManager();
 		isShowing = true;

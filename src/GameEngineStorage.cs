@@ -74,11 +74,9 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
 	public static string GetInternalStoragePath(string fileName)
 	{
 		string path = System.IO.Path.Combine(Application.persistentDataPath, fileName);
-		string internalPath = path;
-
 		// Fallback location built up front; it is used only when the Android files-dir query
 		// returns null.
-		internalPath = "/data/data/" + Application.bundleIdentifier + "/files/" + fileName;
+		string internalPath = "/data/data/" + Application.bundleIdentifier + "/files/" + fileName;
 
 		try
 		{
@@ -125,11 +123,7 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
 	/// <param name="fileName">File name.</param>
 	public static string GetAbsoluteStoragePath(string fileName)
 	{
-		string path = null;
-		
-		path = GetInternalStoragePath (fileName);
-
-		return path;
+		return GetInternalStoragePath (fileName);
 	}
 
 	/// <summary>
@@ -140,9 +134,7 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
 	/// <param name="fileName">File name.</param>
 	public static string GetAbsoluteExistingStoragePath(string fileName)
 	{
-		string path = null;
-
-		path = GetInternalStoragePath (fileName);
+		string path = GetInternalStoragePath (fileName);
 		
 		try
 		{

@@ -73,7 +73,7 @@ public class Glitter : MonoBehaviour
 				localScale.y -= this.scaleSpeed;
 				// Below 0.05 the piece would be almost invisible, so it turns back to growing
 				// instead.
-				if ((double)localScale.y < 0.05)
+				if (localScale.y < 0.05)
 				{
 					this.scaleMode = Glitter.ScaleMode.Grow;
 				}
@@ -90,28 +90,28 @@ public class Glitter : MonoBehaviour
 	{
 		float x = UnityEngine.Random.Range(minX, maxX);
 		base.transform.position = new Vector3(x, actY);
-		Image component = base.GetComponent<Image>();
-		// Range with ints excludes the upper bound, so num is 0, 1 or 2 and one colour branch
-		// always runs.
-		int num = UnityEngine.Random.Range(0, 3);
-		if (num == 0)
+		Image image = base.GetComponent<Image>();
+		// Range with ints excludes the upper bound, so colorChoice is 0, 1 or 2 and one colour
+		// branch always runs.
+		int colorChoice = UnityEngine.Random.Range(0, 3);
+		if (colorChoice == 0)
 		{
-			component.color = new Color32(byte.MaxValue, 0, 0, 222);
+			image.color = new Color32(byte.MaxValue, 0, 0, 222);
 		}
-		else if (num == 1)
+		else if (colorChoice == 1)
 		{
-			component.color = new Color32(50, 50, byte.MaxValue, 222);
+			image.color = new Color32(50, 50, byte.MaxValue, 222);
 		}
-		else if (num == 2)
+		else if (colorChoice == 2)
 		{
-			component.color = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 222);
+			image.color = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 222);
 		}
 		// Maps the start height from 320..640 onto 0.5..1 as a speed factor, e.g. actY 480 gives
 		// 0.75, so fall speed lands in about -165..-127.5.
-		float num2 = GameEngineMath.ScaleValueWithSource(actY, 320f, 640f, 0.5f, 1f);
+		float speedFactor = GameEngineMath.ScaleValueWithSource(actY, 320f, 640f, 0.5f, 1f);
 		this.rotationChange = UnityEngine.Random.Range(-60, 60);
-		this.fallSpeed = UnityEngine.Random.Range(-220f, -170f) * num2;
-		this.sideSpeed = UnityEngine.Random.Range(-100f, 100f) * num2;
+		this.fallSpeed = UnityEngine.Random.Range(-220f, -170f) * speedFactor;
+		this.sideSpeed = UnityEngine.Random.Range(-100f, 100f) * speedFactor;
 		this.baseScale = UnityEngine.Random.Range(0.7f, 1f);
 		base.transform.localScale = new Vector3(this.baseScale, this.baseScale, this.baseScale);
 		// Starts shrinking from full size so each reused piece begins its flicker the same way.

@@ -15,7 +15,7 @@ public class GlitterManager : MonoBehaviour
 
 	public bool isEmitting;
 
-	private ArrayList glitters = new ArrayList(50);
+	private ArrayList glitters = new ArrayList(MAX_CNT_GLITTER);
 
 	private int glitterChance = 10;
 
@@ -40,8 +40,8 @@ public class GlitterManager : MonoBehaviour
 			this.collectedDeltaTime += Time.deltaTime;
 			// Time is banked and spent in 0.01 s steps, so each step gets one spawn roll whatever
 			// the frame rate; the leftover below one step carries over.
-			int num2 = (int)(this.collectedDeltaTime / this.activationDelta);
-			for (int i = 0; i < num2; i++)
+			int steps = (int)(this.collectedDeltaTime / this.activationDelta);
+			for (int i = 0; i < steps; i++)
 			{
 				// glitterChance is 10, so each step has a 10 in 100 chance to spawn.
 				if (UnityEngine.Random.Range(0, 100) < this.glitterChance)
@@ -52,17 +52,17 @@ public class GlitterManager : MonoBehaviour
 					if (inactiveGlitter != null)
 					{
 						inactiveGlitter.SetActive(true);
-						Glitter component = inactiveGlitter.GetComponent<Glitter>();
-						RectTransform component2 = base.gameObject.GetComponent<RectTransform>();
+						Glitter glitter = inactiveGlitter.GetComponent<Glitter>();
+						RectTransform rectTransform = base.gameObject.GetComponent<RectTransform>();
 						inactiveGlitter.transform.SetParent(null);
 						inactiveGlitter.transform.SetParent(base.gameObject.transform);
 						// First sibling draws behind the other children of this panel.
 						inactiveGlitter.transform.SetAsFirstSibling();
 						// Size times this object's scale gives the spawn span and height; pieces
 						// start at the top edge and stop 50 below.
-						float maxX = component2.rect.width * base.transform.localScale.x;
-						float actY = component2.rect.height * base.transform.localScale.y;
-						component.Activate(0f, maxX, actY, -50f);
+						float maxX = rectTransform.rect.width * base.transform.localScale.x;
+						float actY = rectTransform.rect.height * base.transform.localScale.y;
+						glitter.Activate(0f, maxX, actY, -50f);
 					}
 				}
 				this.collectedDeltaTime -= this.activationDelta;
@@ -74,26 +74,25 @@ public class GlitterManager : MonoBehaviour
 	{
 		// Round-robin over the pool: only the next slot is checked, wrapping after index 49.
 		this.lastActivatedIndex++;
-		if (this.lastActivatedIndex >= 50)
+		if (this.lastActivatedIndex >= MAX_CNT_GLITTER)
 		{
 			this.lastActivatedIndex = 0;
 		}
-		GameObject gameObject = (GameObject)this.glitters[this.lastActivatedIndex];
-		if (gameObject != null && !gameObject.activeSelf)
+		GameObject glitter = (GameObject)this.glitters[this.lastActivatedIndex];
+		if (glitter != null && !glitter.activeSelf)
 		{
-			return gameObject;
+			return glitter;
 		}
 		return null;
 	}
 
 	private void InitGlitters()
 	{
-		// Pool size is hard-coded as 50 here and in the other loops, matching MAX_CNT_GLITTER.
-		for (int i = 0; i < 50; i++)
+		for (int i = 0; i < MAX_CNT_GLITTER; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.prefabGlitter);
-			this.glitters.Add(gameObject);
-			gameObject.transform.SetParent(base.gameObject.transform);
+			GameObject glitter = UnityEngine.Object.Instantiate<GameObject>(this.prefabGlitter);
+			this.glitters.Add(glitter);
+			glitter.transform.SetParent(base.gameObject.transform);
 		}
 	}
 
@@ -108,10 +107,10 @@ public class GlitterManager : MonoBehaviour
 	/// </summary>
 	private void DeactivateAllGlitter()
 	{
-		for (int i = 0; i < 50; i++)
+		for (int i = 0; i < MAX_CNT_GLITTER; i++)
 		{
-			GameObject gameObject = (GameObject)this.glitters[i];
-			gameObject.SetActive(false);
+			GameObject glitter = (GameObject)this.glitters[i];
+			glitter.SetActive(false);
 		}
 	}
 }

@@ -84,34 +84,34 @@ public class Goal : MonoBehaviour
 			// At rest the net parts keep their last set values and angle stops advancing.
 			return;
 		}
-		float num = Mathf.Sin(this.angle) * this.amplitude;
-		float num2 = num * 5f;
+		float shift = Mathf.Sin(this.angle) * this.amplitude;
+		float stretch = shift * 5f;
 		// Keeps scale from dropping by more than 0.5, so a part is not squashed to zero or
 		// flipped.
-		if (num2 < -0.5f)
+		if (stretch < -0.5f)
 		{
-			num2 = -0.5f;
+			stretch = -0.5f;
 		}
 		// Goals on the left side of the field mirror the sideways shift so the net bulges outward
 		// at both ends.
 		if (base.transform.position.x < 0f)
 		{
-			num *= -1f;
+			shift *= -1f;
 		}
-		this.netBack1.position = this.netBack1Pos + new Vector3(num, 0f, 0f);
-		this.netBack2.position = this.netBack2Pos + new Vector3(num, 0f, 0f);
-		this.netTop1.localScale = this.netTop1Sca + new Vector3(0f, num2, 0f);
-		this.netTop2.localScale = this.netTop2Sca + new Vector3(0f, num2, 0f);
-		this.netSide1.localScale = this.netSide1Sca + new Vector3(num2, 0f, 0f);
-		this.netSide2.localScale = this.netSide2Sca + new Vector3(num2, 0f, 0f);
-		this.netSide3.localScale = this.netSide3Sca + new Vector3(num2, 0f, 0f);
-		this.netSide4.localScale = this.netSide4Sca + new Vector3(num2, 0f, 0f);
+		this.netBack1.position = this.netBack1Pos + new Vector3(shift, 0f, 0f);
+		this.netBack2.position = this.netBack2Pos + new Vector3(shift, 0f, 0f);
+		this.netTop1.localScale = this.netTop1Sca + new Vector3(0f, stretch, 0f);
+		this.netTop2.localScale = this.netTop2Sca + new Vector3(0f, stretch, 0f);
+		this.netSide1.localScale = this.netSide1Sca + new Vector3(stretch, 0f, 0f);
+		this.netSide2.localScale = this.netSide2Sca + new Vector3(stretch, 0f, 0f);
+		this.netSide3.localScale = this.netSide3Sca + new Vector3(stretch, 0f, 0f);
+		this.netSide4.localScale = this.netSide4Sca + new Vector3(stretch, 0f, 0f);
 		this.angle += 0.6f * deltaTimeFactor;
 	}
 
 	public void NetHit(Ball ball)
 	{
-		float num = ball.speed * 0.01f;
+		float hitAmplitude = ball.speed * 0.01f;
 		// A net nearly at rest restarts the sine at zero so the new wobble starts from the rest
 		// pose.
 		if (this.amplitudeTarget < 0.1f)
@@ -120,9 +120,9 @@ public class Goal : MonoBehaviour
 		}
 		// A harder hit sets the target from ball speed (speed 12 gives 0.12); a softer one adds
 		// 0.05, and both stay within 0.15.
-		if (num > this.amplitudeTarget)
+		if (hitAmplitude > this.amplitudeTarget)
 		{
-			this.amplitudeTarget = num;
+			this.amplitudeTarget = hitAmplitude;
 		}
 		else
 		{

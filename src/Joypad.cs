@@ -272,8 +272,8 @@ public class JoypadData
 			// joy front
 			if (joypadVisuals != null)
 			{
-				RectTransform m = joypadVisuals.joyBack.GetComponent<RectTransform>();
-				float r = m.rect.width * 0.5f * joypadVisuals.canvas.scaleFactor;
+				RectTransform rt = joypadVisuals.joyBack.GetComponent<RectTransform>();
+				float r = rt.rect.width * 0.5f * joypadVisuals.canvas.scaleFactor;
 				// The knob is drawn at up to 90% of the base radius; r includes scaleFactor and is
 				// divided out again for local coordinates.
 				joypadVisuals.joyFront.GetComponent<RectTransform>().localPosition = new Vector3(joy.x*r*0.9f / joypadVisuals.canvas.scaleFactor, joy.y*r*0.9f / joypadVisuals.canvas.scaleFactor, 0);
@@ -287,13 +287,13 @@ public class JoypadData
 		// is no longer pressed, end the push
 		if (!bControllerButton1Pressed && button1 > 0 && pushStartWithJoypad)
 		{
-			button1 = -1;
+			button1 = Joypad.PUSH_END;
 		}
 		else
 		// new push
 		if (bControllerButton1Down && button1 == 0) 
 		{
-			button1 = 1;
+			button1 = Joypad.PUSH_START;
 			// The flag is shared by both buttons, so a touch push on one button clears it for a
 			// controller push on the other.
 			pushStartWithJoypad = true;
@@ -306,18 +306,18 @@ public class JoypadData
 		// is no longer pressed, end the push
 		if (!bControllerButton2Pressed && button2 > 0 && pushStartWithJoypad)
 		{
-			button2 = -1;
+			button2 = Joypad.PUSH_END;
 		}
 		else
 		// new push
 		if (bControllerButton2Down && button2 == 0) 
 		{
-			button2 = 1;
+			button2 = Joypad.PUSH_START;
 			pushStartWithJoypad = true;
 		}
 
 		// Press time restarts whenever either button has just begun.
-		if (button1 == 1 || button2 == 1)
+		if (button1 == Joypad.PUSH_START || button2 == Joypad.PUSH_START)
 		{
 			buttonPressTime = 0;
 		}
@@ -325,12 +325,12 @@ public class JoypadData
 		timeSinceLastButtonPushed += Game.deltaTime;
 		
 		// Button 1 wins if both are released on the same frame.
-		if (button1 == -1) {
+		if (button1 == Joypad.PUSH_END) {
 			lastButtonPushed = 1;
 			lastButtonPressTime = buttonPressTime;
 			timeSinceLastButtonPushed = 0;
 		}
-		else if (button2 == -1) {
+		else if (button2 == Joypad.PUSH_END) {
 			lastButtonPushed = 2;
 			lastButtonPressTime = buttonPressTime;
 			timeSinceLastButtonPushed = 0;
@@ -348,11 +348,11 @@ public class JoypadData
 		if (rect.Contains(touchPos))
 		{
 			if (touchPhase == TouchPhase.Began) {
-				button1 = 1;
+				button1 = Joypad.PUSH_START;
 				pushStartWithJoypad = false;
 			}
 			else if (touchPhase == TouchPhase.Ended)
-				button1 = -1;
+				button1 = Joypad.PUSH_END;
 		}
 		else
 		{
@@ -360,11 +360,11 @@ public class JoypadData
 			if (rect2.Contains(touchPos))
 			{
 				if (touchPhase == TouchPhase.Began) {
-					button2 = 1;
+					button2 = Joypad.PUSH_START;
 					pushStartWithJoypad = false;
 				}
 				else if (touchPhase == TouchPhase.Ended)
-					button2 = -1;
+					button2 = Joypad.PUSH_END;
 			}
 			else
 			{
@@ -452,11 +452,11 @@ public class JoypadData
 	public bool ButtonPushStart(int button)
 	{
 		if (button == 1)
-			return button1 == 1;
+			return button1 == Joypad.PUSH_START;
 		else if (button == 2)
-			return button2 == 1;
+			return button2 == Joypad.PUSH_START;
 		else
-			return button1 == 1 || button2 == 1;		
+			return button1 == Joypad.PUSH_START || button2 == Joypad.PUSH_START;		
 	}
 	
 	public bool ButtonPushEnd(int button)

@@ -99,7 +99,7 @@ public class MenuMain: Menu
 
         if      (thisVersion.CompareTo(currentVersion) == -1)
         {
-            Dialog dialog       = (Instantiate(prefabDialog.gameObject) as GameObject).GetComponent<Dialog>();
+            Dialog dialog       = Instantiate(prefabDialog.gameObject).GetComponent<Dialog>();
             dialog.labelHeader.text         = "NEW VERSION AVAILABLE";
             dialog.labelButtonLeft.text     = "Cancel";
             dialog.labelButtonRight.text    = "Update";
@@ -196,7 +196,7 @@ public class MenuMain: Menu
     {
         Debug.Log ("+++ game quit");
         GameEngineSingleton<GameEngineAudio>.Instance.Click(false);
-        Dialog dialog = (Instantiate(prefabDialog.gameObject) as GameObject).GetComponent<Dialog>();
+        Dialog dialog = Instantiate(prefabDialog.gameObject).GetComponent<Dialog>();
         dialog.labelTitle.text          = "Exit Stickman Soccer 2016?";
         dialog.labelText.text           = "Are you sure you want to close Stickman Soccer 2016?";
         dialog.labelButtonLeft.text     = "QUIT";

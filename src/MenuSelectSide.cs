@@ -48,12 +48,12 @@ public class MenuSelectSide : Menu {
 		}
 		
 		// Check if there is at least one team selected
-		int numTeamsSelested = 0;
+		int numTeamsSelected = 0;
 		foreach (PlayerControllerSelect controller in players) {
-			if (controller.IsAssignedToTeam()) numTeamsSelested += 1;
+			if (controller.IsAssignedToTeam()) numTeamsSelected += 1;
 		}
 		
-		if (numTeamsSelested == 0) {
+		if (numTeamsSelected == 0) {
 			// If no team is selected, disable selection
 			GameEngineSingleton<GameEngineInput>.Instance.selectedGameObject = null;
 			return;
