@@ -12,7 +12,7 @@ public class FlagWave : MonoBehaviour {
 
 		org = transform.localRotation.eulerAngles;
 		// Converts the start angle from degrees to radians, so objects can wave out of phase.
-		start = (float)startAngle * 0.017453292f;
+		start = startAngle * Mathf.Deg2Rad;
 	}
 	
 	// Update is called once per frame

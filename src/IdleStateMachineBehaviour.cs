@@ -13,12 +13,12 @@ public class IdleStateMachineBehaviour : StateMachineBehaviour
 	/// </summary>
 	public override void OnStateMachineEnter(Animator animator, int stateMachinePathHash)
 	{
-		Stick component = animator.GetComponent<Stick>();
-		if (component != null && component.holdingBall)
+		Stick stick = animator.GetComponent<Stick>();
+		if (stick != null && stick.holdingBall)
 		{
 			animator.SetInteger(this.parameterName, 8);
 		}
-		else if (component != null && component.role == Game.Role.Goal && component.IsConcentrated())
+		else if (stick != null && stick.role == Game.Role.Goal && stick.IsConcentrated())
 		{
 			animator.SetInteger(this.parameterName, 9);
 		}
